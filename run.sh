@@ -1,0 +1,42 @@
+#!/bin/bash
+# Builds, tests and starts the programs of this repo (see README.md).
+set -eo pipefail
+cd "$(dirname "$0")"
+export MONO_IOMAP=all DOTNET_CLI_TELEMETRY_OPTOUT=1 DOTNET_NOLOGO=1
+OUT=.out
+
+build() {
+  dotnet build LandaTro.sln -nologo -v q -clp:NoSummary -c Debug "$@"
+}
+
+# Runs a program under the current display, or under Xvfb when there is none.
+gui() {
+  if [ -n "$DISPLAY" ]; then "$@"; else xvfb-run -a -s "-screen 0 1280x900x24" "$@"; fi
+}
+
+case "$1" in
+  build) build ;;
+  test)
+    build
+    mkdir -p "$OUT"
+    rm -rf "$OUT/registry" "$OUT/home"; mkdir -p "$OUT/registry" "$OUT/home"
+    runner=$(ls -d ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
+    # The tests get a registry and a home of their own, never the user's settings.
+    set +e
+    MONO_REGISTRY_PATH="$PWD/$OUT/registry" HOME="$PWD/$OUT/home" XDG_CONFIG_HOME="$PWD/$OUT/home/.config" \
+      xvfb-run -a -s "-screen 0 1280x900x24" mono "$runner" \
+      tests/LandaTro.Tests/bin/Debug/net48/LandaTro.Tests.dll -noshadow -parallel none -xml "$OUT/results.xml" 2>&1 | tee "$OUT/test.log"
+    rc=${PIPESTATUS[0]}
+    set -e
+    python3 - "$OUT/results.xml" <<'PY' || true
+import sys, xml.etree.ElementTree as E
+a = E.parse(sys.argv[1]).getroot().find("assembly")
+t, f, s = int(a.get("total")), int(a.get("failed")) + int(a.get("errors", 0)), int(a.get("skipped"))
+print(f"{t - f - s} passed, {f} failed, {s} skipped")
+PY
+    exit $rc ;;
+  bot)
+    dotnet build 001_RepairRegistry/RepairRegistry.csproj -nologo -v q -clp:NoSummary
+    shift; gui mono 001_RepairRegistry/bin/Debug/net48/RepairRegistry.exe "$@" ;;
+  *) echo "usage: ./run.sh build|test|bot"; exit 2 ;;
+esac
