@@ -6,7 +6,7 @@ export MONO_IOMAP=all DOTNET_CLI_TELEMETRY_OPTOUT=1 DOTNET_NOLOGO=1
 OUT=.out
 
 build() {
-  dotnet build LandaTro.sln -nologo -v q -clp:NoSummary -c Debug "$@"
+  dotnet build LandaTro.slnx -nologo -v q -clp:NoSummary -c Debug "$@"
 }
 
 # Runs a program under the current display, or under Xvfb when there is none.

@@ -113,3 +113,72 @@ namespace LandaTro
         }
     }
 }
+
+namespace LandaTro
+{
+    /// <summary>
+    /// The generated half of the add-in class: the Office tools runtime creates it with its factory,
+    /// then calls Initialize, FinishInitialization and OnStartup.
+    /// </summary>
+    [System.Diagnostics.DebuggerNonUserCodeAttribute()]
+    public sealed partial class ThisAddIn : Microsoft.Office.Tools.Outlook.OutlookAddInBase
+    {
+        internal Microsoft.Office.Tools.CustomTaskPaneCollection CustomTaskPanes;
+
+        internal Microsoft.Office.Interop.Outlook.Application Application;
+
+        public ThisAddIn(Microsoft.Office.Tools.Outlook.Factory factory, global::System.IServiceProvider serviceProvider) :
+                base(factory, serviceProvider, "AddIn", "ThisAddIn")
+        {
+            Globals.Factory = factory;
+        }
+
+        protected override void Initialize()
+        {
+            base.Initialize();
+            this.Application = this.GetHostItem<Microsoft.Office.Interop.Outlook.Application>(typeof(Microsoft.Office.Interop.Outlook.Application), "Application");
+            Globals.ThisAddIn = this;
+            this.CustomTaskPanes = Globals.Factory.CreateCustomTaskPaneCollection();
+        }
+
+        protected override void FinishInitialization()
+        {
+            this.InternalStartup();
+        }
+
+        protected override void OnShutdown()
+        {
+            this.CustomTaskPanes.Dispose();
+            base.OnShutdown();
+        }
+
+        internal System.Collections.Generic.IList<Microsoft.Office.Tools.Outlook.IFormRegion> GetFormRegions()
+        {
+            return new System.Collections.Generic.List<Microsoft.Office.Tools.Outlook.IFormRegion>();
+        }
+
+        internal Microsoft.Office.Tools.Outlook.FormRegionCollectionBase GetFormRegions(Microsoft.Office.Interop.Outlook.Explorer explorer, global::System.Type type)
+        {
+            return (Microsoft.Office.Tools.Outlook.FormRegionCollectionBase)global::System.Activator.CreateInstance(type, GetFormRegions());
+        }
+
+        internal Microsoft.Office.Tools.Outlook.FormRegionCollectionBase GetFormRegions(Microsoft.Office.Interop.Outlook.Inspector inspector, global::System.Type type)
+        {
+            return (Microsoft.Office.Tools.Outlook.FormRegionCollectionBase)global::System.Activator.CreateInstance(type, GetFormRegions());
+        }
+    }
+
+    internal sealed partial class Globals
+    {
+        private static global::LandaTro.ThisAddIn _ThisAddIn;
+    }
+
+    [System.Diagnostics.DebuggerNonUserCodeAttribute()]
+    internal sealed partial class ThisRibbonCollection : Microsoft.Office.Tools.Ribbon.RibbonCollectionBase
+    {
+        internal ThisRibbonCollection(Microsoft.Office.Tools.Ribbon.RibbonFactory factory) :
+                base(factory)
+        {
+        }
+    }
+}

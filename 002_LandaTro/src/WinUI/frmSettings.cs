@@ -289,7 +289,7 @@ namespace LandaTro.WinUI
         }
         private void btnopenqueue_Click(object sender, EventArgs e)
         {
-            Process.Start(LandaTro.helpers.Utils.getLocalAppFolder());
+            Process.Start(LandaTro.helpers.Utils.getLocalAppFolder(""));
         }
 
         private void btnclearqueue_Click(object sender, EventArgs e)
@@ -302,7 +302,7 @@ namespace LandaTro.WinUI
                 helpers.Utils.MoveItemToFailedFolder(dataFilePath);
             }
 
-            var tempFolders = Directory.EnumerateDirectories(helpers.Utils.getLocalAppFolder(), "_temp_*");
+            var tempFolders = Directory.EnumerateDirectories(helpers.Utils.getLocalAppFolder(""), "_temp_*");
             foreach (var tempFolder in tempFolders)
             {
                 helpers.Utils.MoveDirectoryToFailedFolder(tempFolder);

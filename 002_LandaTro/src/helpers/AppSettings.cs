@@ -1,4 +1,5 @@
 using System;
+using static LandaTro.Interop.Enums.REGISTRY;
 
 namespace LandaTro.helpers
 {

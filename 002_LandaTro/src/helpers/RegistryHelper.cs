@@ -1,6 +1,7 @@
 using log4net;
 using System;
 using System.Reflection;
+using static LandaTro.Interop.Enums.REGISTRY;
 
 namespace LandaTro.helpers
 {

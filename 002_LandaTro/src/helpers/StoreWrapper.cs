@@ -179,7 +179,7 @@ namespace LandaTro.helpers {
             }
             // This runs even for untagged items, since the list can still hold entries from
             // earlier events.
-            if (ParentObj.AppointmentList.Count > 0 && AppConstants.AccType == AccountType.Default)
+            if (ParentObj.AppointmentList.Count > 0 && AppConstants.AccType == AcceleratorType.Current)
             {
                 ParentObj.doCalendarPushOne();
             }
@@ -195,7 +195,7 @@ namespace LandaTro.helpers {
                 callogInfo("_CalendarItems_ItemAdd #2");
                 ParentObj.AppointmentList.Add(ourAppt);
             }
-            if (ParentObj.AppointmentList.Count > 0 && AppConstants.AccType == AccountType.Default)
+            if (ParentObj.AppointmentList.Count > 0 && AppConstants.AccType == AcceleratorType.Current)
             {
                 ParentObj.doCalendarPushOne();
             }
@@ -228,7 +228,7 @@ namespace LandaTro.helpers {
                     ParentObj.removeIfInApptList(ourAppt);
                     ParentObj.AppointmentList.Add(ourAppt);
                 }
-                if (ParentObj.AppointmentList.Count > 0 && AppConstants.AccType == AccountType.Default)
+                if (ParentObj.AppointmentList.Count > 0 && AppConstants.AccType == AcceleratorType.Current)
                 {
                     ParentObj.doCalendarPushOne();
                 }

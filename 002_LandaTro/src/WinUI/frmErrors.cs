@@ -1,0 +1,9 @@
+using System.Windows.Forms;
+using LandaTro.helpers;
+
+namespace LandaTro.WinUI
+{
+    public partial class frmErrors : Form
+    {
+    }
+}
