@@ -38,5 +38,11 @@ PY
   bot)
     dotnet build 001_RepairRegistry/RepairRegistry.csproj -nologo -v q -clp:NoSummary
     shift; gui mono 001_RepairRegistry/bin/Debug/net48/RepairRegistry.exe "$@" ;;
-  *) echo "usage: ./run.sh build|test|bot"; exit 2 ;;
+  crm)
+    dotnet build stubs/CrmServer/CrmServer.csproj -nologo -v q -clp:NoSummary
+    shift; mono stubs/CrmServer/bin/Debug/net48/CrmServer.exe "$@" ;;
+  addin)
+    dotnet build stubs/Host/Host.csproj -nologo -v q -clp:NoSummary
+    shift; gui mono stubs/Host/bin/Debug/net48/Host.exe "$@" ;;
+  *) echo "usage: ./run.sh build|test|bot|crm|addin"; exit 2 ;;
 esac

@@ -87,8 +87,18 @@ namespace LandaTro
 
                 foreach (Store store in Application.Session.Stores)
                 {
-                    storeWrappers.Add(new StoreWrapper(this, store));
-                    storeDisplayText += store.DisplayName + Environment.NewLine;
+                    // A store without Sent Items or Calendar (e.g. Internet Calendars) is left out.
+                    try
+                    {
+                        StoreWrapper wrapper = new StoreWrapper(this, store);
+                        storeWrappers.Add(wrapper);
+                        storeDisplayText += (wrapper.storeText == "" ? store.DisplayName : wrapper.storeText) + Environment.NewLine
+                            + (wrapper.storeTextcal == "" ? "" : wrapper.storeTextcal + Environment.NewLine);
+                    }
+                    catch (Exception ex)
+                    {
+                        logger.Error("StoreWrapper ERROR: " + store.DisplayName + " " + ex.Message);
+                    }
                 }
 
                 m_inspectors = Application.Inspectors;
@@ -541,7 +551,8 @@ namespace LandaTro
                 string fileName = attachment.FileName;
                 int occurrence;
                 nameCounts.TryGetValue(fileName, out occurrence);
-                nameCounts[fileName] = occurrence + 1;
+                if (!isInline)
+                    nameCounts[fileName] = occurrence + 1;
                 list.Add(new EmailAttachment
                 {
                     id = attachment.Index.ToString(),

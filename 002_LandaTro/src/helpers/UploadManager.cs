@@ -450,7 +450,7 @@ namespace LandaTro.helpers
 			UploadManager.logInfo("GetMailItemFromId START:" + entryId);
 			try
 			{
-				Microsoft.Office.Interop.Outlook.Application oApp = (Microsoft.Office.Interop.Outlook.Application)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("0006F03A-0000-0000-C000-000000000046")));
+				Microsoft.Office.Interop.Outlook.Application oApp = new Microsoft.Office.Interop.Outlook.Application();
 				UploadManager.logInfo(@"GetMailItemFromId => " + (oApp == null ? " oApp is null"
                                    : " oApp is not null"));
 				if (oApp != null)
