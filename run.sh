@@ -44,5 +44,11 @@ PY
   addin)
     dotnet build stubs/Host/Host.csproj -nologo -v q -clp:NoSummary
     shift; gui mono stubs/Host/bin/Debug/net48/Host.exe "$@" ;;
-  *) echo "usage: ./run.sh build|test|bot|crm|addin"; exit 2 ;;
+  update-server)
+    # stubs/UpdateServer served as static files, plus an empty folder that answers the add-in's
+    # connectivity probe (AppConstants.GoogleUrl) when a run's http_proxy points here.
+    port=${2:-8791} root=$OUT/update-server
+    rm -rf "$root"; mkdir -p "$root/http:/www.google.com"; cp stubs/UpdateServer/* "$root"
+    exec python3 -m http.server --bind 127.0.0.1 "$port" --directory "$root" ;;
+  *) echo "usage: ./run.sh build|test|bot|crm|addin|update-server"; exit 2 ;;
 esac

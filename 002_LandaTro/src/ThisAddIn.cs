@@ -427,7 +427,8 @@ namespace LandaTro
         }
 
         /// <summary>
-        /// A reply to a mail keeps the parent's CRM context, so the reply is filed to the same record.
+        /// A reply to a tracked mail (conversation marker) or a filed one (CRM Status property) carries
+        /// the parent's conversation marker, by which the CRM files the reply to the same record.
         /// </summary>
         public void StashReplyParentContext(MailItem parent, MailItem reply, string kind)
         {
@@ -435,12 +436,9 @@ namespace LandaTro
             logInfo("StashReplyParentContext " + kind + " " + parent.EntryID + " conversation:" + (context == null ? "" : context.ConversationId), true);
             if (context == null && string.IsNullOrEmpty(OutlookCategoryHelper.GetCustomPropertyValue(GetUserProperties(parent), OutlookCategoryHelper.CrmStatusPropertyName)))
                 return;
-            UserProperty entity = parent.UserProperties.Find("entity");
-            UserProperty entityid = parent.UserProperties.Find("entityid");
-            if (entity != null && entityid != null)
-            {
-                Utils.ActiveContext = new ActiveContext { connection = Utils.ActiveContext.connection, entity = Convert.ToString(entity.Value), entityid = Convert.ToString(entityid.Value) };
-            }
+            if (context == null)
+                context = new OutlookConversationContext { ConversationId = parent.ConversationID, MailboxEmail = ConversationIdBodyMarker.GetMailboxSmtpAddress(Application, parent) };
+            ConversationIdBodyMarker.Embed(reply, context.MailboxEmail, context.ConversationId);
         }
 
         private static JArray GetUserProperties(MailItem mail)
@@ -644,9 +642,10 @@ namespace LandaTro
         }
 
         /// <summary>
-        /// Opens a CRM page in the modal web dialog; the page answers through its host object.
+        /// Opens a CRM page in the modal web dialog; the page answers through its host object and
+        /// its message queue, which the pane of the window that asked processes (e.g. addEmailTo).
         /// </summary>
-        private void OpenCRMPage(string name, string route, string data)
+        private void OpenCRMPage(IRibbonControl control, string name, string route, string data)
         {
             if (instanceSettingsList.Count == 0)
             {
@@ -657,23 +656,24 @@ namespace LandaTro
             acm.MailItemToUse = Application.ActiveInspector()?.CurrentItem as MailItem ?? getCurrentMailItem();
             acm.OpenURL(name, AppSettings.CoreURL + route, data, "{}");
             acm.ShowDialog();
-            TaskPaneControl?.processMessageQ();
+            InspectorWrapper wrapper = GetInspectorWrapper(control);
+            (wrapper != null && wrapper.IsTaskPaneCreated ? wrapper.TaskPaneControl : TaskPaneControl)?.processMessageQ();
         }
 
         public void getCRMAddressBook(IRibbonControl control, string type)
         {
-            OpenCRMPage("addressbook", "addressbook/outlook/" + type, JsonConvert.SerializeObject(new { type }));
+            OpenCRMPage(control, "addressbook", "addressbook/outlook/" + type, JsonConvert.SerializeObject(new { type }));
         }
 
         public void getDocuments(IRibbonControl control, bool useEntity = false)
         {
             ActiveContext context = Utils.ActiveContext;
-            OpenCRMPage("documents", "documents/outlook", useEntity ? JsonConvert.SerializeObject(context) : "{}");
+            OpenCRMPage(control, "documents", "documents/outlook", useEntity ? JsonConvert.SerializeObject(context) : "{}");
         }
 
         public void getEmailTemplates(IRibbonControl control)
         {
-            OpenCRMPage("emailtemplates", "emailtemplates/outlook", JsonConvert.SerializeObject(Utils.ActiveContext));
+            OpenCRMPage(control, "emailtemplates", "emailtemplates/outlook", JsonConvert.SerializeObject(Utils.ActiveContext));
         }
 
         #endregion
@@ -707,6 +707,9 @@ namespace LandaTro
             ourAppt.end.rawutc = appt.EndUTC;
             foreach (Recipient recipient in appt.Recipients)
             {
+                // Organizer holds only a name; a meeting lists its organizer among the recipients.
+                if (recipient.Type == (int)OlMeetingRecipientType.olOrganizer)
+                    ourAppt.organizer.emailAddress = recipient.Address;
                 ourAppt.recipients.Add(new EmailAddressInfoMeeting
                 {
                     displayName = recipient.Name,
