@@ -647,11 +647,6 @@ namespace LandaTro
         /// </summary>
         private void OpenCRMPage(IRibbonControl control, string name, string route, string data)
         {
-            if (instanceSettingsList.Count == 0)
-            {
-                MessageBox.Show(Properties.strings.ConnectFirst);
-                return;
-            }
             acm.init(data);
             acm.MailItemToUse = Application.ActiveInspector()?.CurrentItem as MailItem ?? getCurrentMailItem();
             acm.OpenURL(name, AppSettings.CoreURL + route, data, "{}");

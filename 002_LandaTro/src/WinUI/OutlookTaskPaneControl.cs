@@ -227,7 +227,7 @@ namespace LandaTro.WinUI
                         if (inspector != null)
                         {
                             object CurrentItem = inspector.CurrentItem;
-                            oMetaData = mUserControl.ParentObj.getMailObject((MailItem)CurrentItem, false);
+                            oMetaData = CurrentItem is AppointmentItem ? mUserControl.ParentObj.getMailObjectAppt((AppointmentItem)CurrentItem, false) : mUserControl.ParentObj.getMailObject((MailItem)CurrentItem, false);
                         }
                     }
                     else
@@ -280,7 +280,7 @@ namespace LandaTro.WinUI
                         if (inspector != null)
                         {
                             object CurrentItem = inspector.CurrentItem;
-                            oMetaData = mUserControl.ParentObj.getMailObject((MailItem)CurrentItem, true);
+                            oMetaData = CurrentItem is AppointmentItem ? mUserControl.ParentObj.getMailObjectAppt((AppointmentItem)CurrentItem, true) : mUserControl.ParentObj.getMailObject((MailItem)CurrentItem, true);
                         }
                     }
                     else
@@ -752,7 +752,7 @@ namespace LandaTro.WinUI
             if(CurrentMailItem.BodyFormat == Microsoft.Office.Interop.Outlook.OlBodyFormat.olFormatHTML)
             {
                 bool bIsTaggedB = Regex.IsMatch(CurrentMailItem.HTMLBody, tagPattern);
-                consolelog("removeTag HTMLBODY bIsTagged:" + bIsTagged);
+                consolelog("removeTag HTMLBODY bIsTagged:" + bIsTaggedB);
                 if (bIsTaggedB)
                 {
                     int bodysize = CurrentMailItem.HTMLBody.Length;
@@ -769,7 +769,7 @@ namespace LandaTro.WinUI
             else
             {
                 bool bIsTaggedB = Regex.IsMatch(CurrentMailItem.Body, tagPattern);
-                consolelog("removeTag BODY bIsTagged:" + bIsTagged);
+                consolelog("removeTag BODY bIsTagged:" + bIsTaggedB);
                 if (bIsTaggedB)
                 {
 
@@ -798,7 +798,7 @@ namespace LandaTro.WinUI
                 CurrentAppointmentItem.Subject = Regex.Replace(CurrentAppointmentItem.Subject, tagPattern, AppConstants.Empty);
             }
             bool bIsTagged1 = Regex.IsMatch(CurrentAppointmentItem.Body, tagPattern);
-            consolelog("removeTag BODY bIsTagged:" + bIsTagged);
+            consolelog("removeTag BODY bIsTagged:" + bIsTagged1);
             if (bIsTagged1)
             {
                 CurrentAppointmentItem.Body = Regex.Replace(CurrentAppointmentItem.Body, tagPattern, AppConstants.Empty);
@@ -1319,7 +1319,8 @@ namespace LandaTro.WinUI
             {
                 return;
             }
-            changeRoute("mytaskpane", RouteParams);
+            if (RouteParams != "")
+                changeRoute("mytaskpane", RouteParams);
             RouteParams = "";
             webView.Visible = false;
             webView.Visible = true;

@@ -198,7 +198,7 @@ namespace LandaTro.WinUI
 
         private void btnlogs_Click(object sender, EventArgs e)
         {
-            var rootLogFolder = helpers.Utils.GetLogFolder();
+            var rootLogFolder = helpers.Utils.GetLogFolder(true);
             if (!Directory.Exists(rootLogFolder))
             {
                 logInfo("Log folder not available: " + rootLogFolder);

@@ -37,6 +37,7 @@ namespace LandaTro.WinUI
         private void btnRemindLater_Click(object sender, System.EventArgs e)
         {
             Utils.SnoozeUpdateNotification(System.TimeSpan.FromDays(7));
+            DialogResult = DialogResult.Ignore;
             Close();
         }
 
@@ -59,6 +60,10 @@ namespace LandaTro.WinUI
 
         private void frmUpdateAvailable_FormClosed(object sender, FormClosedEventArgs e)
         {
+            // Closing other than by Remind me later marks this version as notified, so the notice
+            // stays hidden until a newer one is out; test mode shows it regardless.
+            if (DialogResult != DialogResult.Ignore && !Utils.IsUpdateNotificationTestMode)
+                RegistryHelper.SetRegistryValueToSystem(AppConstants.UpdateNotificationLastVersion, Utils.NewVersion.ToString());
             _onClosed?.Invoke();
         }
 

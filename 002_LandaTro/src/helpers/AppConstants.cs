@@ -63,6 +63,11 @@ namespace LandaTro.helpers
         /// </summary>
         public const string UpdateNotificationLastVersion = "UpdateNotificationLastVersion";
         public const string UpdateNotificationSnoozeUntil = "UpdateNotificationSnoozeUntil";
+        /// <summary>
+        /// Optional; when set, the update check and download use this address instead of the
+        /// built-in one (Utils.BaseVersionUrl).
+        /// </summary>
+        public const string BaseVersionUrl = "BaseVersionUrl";
         public const string EnableCalendarLink = "EnableCalendarLink";
         public const string EnableCalendarLinkPlus = "EnableCalendarLinkPlus";
         public const string EnableCalendarLinkLite = "EnableCalendarLinkLite";

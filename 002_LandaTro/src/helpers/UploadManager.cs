@@ -709,6 +709,7 @@ namespace LandaTro.helpers
 										if (responseString != null)
 											UploadManager.logInfo("Remote Response: " + responseString);
 										File.Delete(saveasfile);
+										File.Delete(linkfilepath);
 									}
 									catch (Exception ex)
 									{

@@ -1095,7 +1095,9 @@ namespace LandaTro.helpers
         {
             get
             {
-                return "https://update.addin-vendor.example/";
+                // A value under the add-in's key (AppConstants.BaseVersionUrl) replaces the
+                // built-in address; it should end with '/' like the built-in one.
+                return RegistryHelper.GetValue("https://update.addin-vendor.example/", AppConstants.BaseVersionUrl);
             }
         }
 
