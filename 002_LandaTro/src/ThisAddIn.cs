@@ -275,9 +275,17 @@ namespace LandaTro
                 MailItemReplyTracker.TryAttach(this, (MailItem)inspector.CurrentItem);
         }
 
+        /// <summary>
+        /// The inspector a ribbon control belongs to, or the active one.
+        /// </summary>
+        private Inspector GetInspector(IRibbonControl control)
+        {
+            return control?.Context as Inspector ?? Application.ActiveInspector();
+        }
+
         private InspectorWrapper GetInspectorWrapper(IRibbonControl control)
         {
-            Inspector inspector = control?.Context as Inspector ?? Application.ActiveInspector();
+            Inspector inspector = GetInspector(control);
             InspectorWrapper wrapper;
             if (inspector == null || !inspectorWrappers.TryGetValue(inspector, out wrapper))
                 return null;
@@ -299,16 +307,14 @@ namespace LandaTro
             wrapper.taskPane.Visible = isPressed;
             if (isPressed)
             {
-                Inspector inspector = control?.Context as Inspector ?? Application.ActiveInspector();
-                string window = inspector.CurrentItem is AppointmentItem ? "appointment" : "compose";
+                string window = GetInspector(control).CurrentItem is AppointmentItem ? "appointment" : "compose";
                 wrapper.TaskPaneControl.Navigate(GetTaskPaneUrl(window), "{}");
             }
         }
 
         private AppointmentItem GetInspectorAppointment(IRibbonControl control)
         {
-            Inspector inspector = control?.Context as Inspector ?? Application.ActiveInspector();
-            return inspector?.CurrentItem as AppointmentItem;
+            return GetInspector(control)?.CurrentItem as AppointmentItem;
         }
 
         public bool isAddToCRMFlagSet(IRibbonControl control)
@@ -434,19 +440,12 @@ namespace LandaTro
         {
             OutlookConversationContext context = ConversationIdBodyMarker.TryExtract(parent, Application);
             logInfo("StashReplyParentContext " + kind + " " + parent.EntryID + " conversation:" + (context == null ? "" : context.ConversationId), true);
-            if (context == null && string.IsNullOrEmpty(OutlookCategoryHelper.GetCustomPropertyValue(GetUserProperties(parent), OutlookCategoryHelper.CrmStatusPropertyName)))
+            UserProperty status = parent.UserProperties.Find(OutlookCategoryHelper.CrmStatusPropertyName, true);
+            if (context == null && string.IsNullOrWhiteSpace(status == null ? null : Convert.ToString(status.Value)))
                 return;
             if (context == null)
                 context = new OutlookConversationContext { ConversationId = parent.ConversationID, MailboxEmail = ConversationIdBodyMarker.GetMailboxSmtpAddress(Application, parent) };
             ConversationIdBodyMarker.Embed(reply, context.MailboxEmail, context.ConversationId);
-        }
-
-        private static JArray GetUserProperties(MailItem mail)
-        {
-            JArray properties = new JArray();
-            foreach (UserProperty property in mail.UserProperties)
-                properties.Add(new JObject { ["name"] = property.Name, ["value"] = Convert.ToString(property.Value) });
-            return properties;
         }
 
         #endregion
