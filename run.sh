@@ -25,7 +25,7 @@ case "$1" in
     set +e
     MONO_REGISTRY_PATH="$PWD/$OUT/registry" HOME="$PWD/$OUT/home" XDG_CONFIG_HOME="$PWD/$OUT/home/.config" \
       xvfb-run -a -s "-screen 0 1280x900x24" mono "$runner" \
-      tests/LandaTro.Tests/bin/Debug/net48/LandaTro.Tests.dll -noshadow -parallel none -xml "$OUT/results.xml" 2>&1 | tee "$OUT/test.log"
+      tests/LandaTro.Tests/bin/Debug/net48/LandaTro.Tests.dll -appdomains denied -parallel none -xml "$OUT/results.xml" 2>&1 | tee "$OUT/test.log"
     rc=${PIPESTATUS[0]}
     set -e
     python3 - "$OUT/results.xml" <<'PY' || true

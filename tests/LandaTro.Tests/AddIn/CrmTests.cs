@@ -27,7 +27,7 @@ namespace LandaTro.Tests.AddIn
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
             Url = "http://127.0.0.1:" + port + "/";
-            string exe = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../stubs/CrmServer/bin/Debug/net48/CrmServer.exe"));
+            string exe = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(CrmStandIn).Assembly.Location), "../../../../../stubs/CrmServer/bin/Debug/net48/CrmServer.exe"));
             process = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" --port " + port + " --dir \"" + Dir + "\"") { UseShellExecute = false, RedirectStandardOutput = true });
             ManualResetEvent listening = new ManualResetEvent(false);
             process.OutputDataReceived += (s, e) => listening.Set();
@@ -45,6 +45,7 @@ namespace LandaTro.Tests.AddIn
         public void Dispose()
         {
             process.Kill();
+            process.WaitForExit();
             try { Directory.Delete(Dir, true); } catch (IOException) { }
         }
 

@@ -1,11 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
-using System.Text;
-using System.Threading;
 using System.Windows.Forms;
 using LandaTro.helpers;
 using LandaTro.WinUI;
@@ -42,9 +38,10 @@ namespace LandaTro.Tests.AddIn
         [Fact]
         public void UpdateCheckShowsTheButtonRemindMeLaterSnoozesAndDownloadFetchesTheInstaller()
         {
-            string google = AppConstants.GoogleUrl, url;
-            using (HttpListener server = Serve(out url))
+            string google = AppConstants.GoogleUrl;
+            using (UpdateServer server = new UpdateServer())
             {
+                string url = server.Url;
                 RegistryHelper.SetRegistryValueToSystem(AppConstants.BaseVersionUrl, url);
                 AppConstants.GoogleUrl = url; // the connectivity probe reaches the local server
                 AppConstants.NewVersion = null;
@@ -227,36 +224,14 @@ namespace LandaTro.Tests.AddIn
             typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form.Controls.Find(name, true)[0], new object[] { EventArgs.Empty });
         }
 
-        /// <summary>The update server's files on 127.0.0.1; any other path (the connectivity probe) answers "ok".</summary>
-        static HttpListener Serve(out string url)
+        /// <summary>The update server's files; any other path (the connectivity probe) answers "ok".</summary>
+        class UpdateServer : LocalServer
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-            probe.Stop();
-            HttpListener server = new HttpListener();
-            server.Prefixes.Add(url);
-            server.Start();
-            new Thread(() =>
+            protected override string Body(string path)
             {
-                while (server.IsListening)
-                {
-                    try
-                    {
-                        HttpListenerContext c = server.GetContext();
-                        string path = c.Request.Url.AbsolutePath;
-                        byte[] body = Encoding.UTF8.GetBytes(path == "/index.json" ? "{\"version\":\"9.0.0.0\",\"filename\":\"LandaTroTestSetup.msi\",\"critical\":false}"
-                            : path == "/LandaTroTestSetup.msi" ? "installer" : "ok");
-                        c.Response.OutputStream.Write(body, 0, body.Length);
-                        c.Response.Close();
-                    }
-                    catch (Exception)
-                    {
-                        // stopped
-                    }
-                }
-            }) { IsBackground = true }.Start();
-            return server;
+                return path == "/index.json" ? "{\"version\":\"9.0.0.0\",\"filename\":\"LandaTroTestSetup.msi\",\"critical\":false}"
+                    : path == "/LandaTroTestSetup.msi" ? "installer" : "ok";
+            }
         }
     }
 }

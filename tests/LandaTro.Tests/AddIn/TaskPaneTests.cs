@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
@@ -23,17 +21,18 @@ namespace LandaTro.Tests.AddIn
 {
     /// <summary>A3-A5, A8-A11: the task panes, the TS bridge as the CRM page calls it, the compose ribbon's CRM buttons.</summary>
     [Collection("AddIn")]
-    public class TaskPaneTests : IDisposable
+    public class TaskPaneTests : IDisposable, IClassFixture<LocalServer>
     {
         const string Data = "{\"entity\":{\"screenMetadata\":{\"entitytag\":\"[CRM:ACC-42]\",\"emailaddress\":\"buyer@acme.example\",\"entityName\":\"Acme\"}}}";
-        static readonly HttpListener server = new HttpListener();
-        static readonly string Url = Serve();
-        static int status = 200;
         readonly AddInFixture f;
+        readonly LocalServer page; // the CRM page's server
+        readonly string Url;
 
-        public TaskPaneTests(AddInFixture f)
+        public TaskPaneTests(AddInFixture f, LocalServer page)
         {
             this.f = f;
+            this.page = page;
+            Url = page.Url;
             WebViewHealth.ResetForRetry(WebViewSurface.TaskPane);
             AppSettings.CoreURL = Url;
         }
@@ -43,19 +42,6 @@ namespace LandaTro.Tests.AddIn
             AppSettings.CoreURL = "";
             f.AddIn.instanceSettingsList.RemoveAll(s => s.connectionName == "tp");
             Utils.ActiveContext = new ActiveContext();
-        }
-
-        /// <summary>The CRM page's server: every GET answers the current status.</summary>
-        static string Serve()
-        {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-            probe.Stop();
-            server.Prefixes.Add(url);
-            server.Start();
-            new Thread(() => { while (true) { HttpListenerContext c = server.GetContext(); c.Response.StatusCode = status; c.Response.Close(); } }) { IsBackground = true }.Start();
-            return url;
         }
 
         static void Until(Func<bool> done)
@@ -115,7 +101,7 @@ namespace LandaTro.Tests.AddIn
         [Fact]
         public void InspectorPaneShowsFallbackRetriesAndClosesWithItsWindow()
         {
-            status = 500;
+            page.Status = 500;
             AppSettings.DebugMode = true;
             try
             {
@@ -128,7 +114,7 @@ namespace LandaTro.Tests.AddIn
                 Until(() => Shows(pane, "HTTP 500"));
                 Assert.Equal(Url + "mytaskpane/outlook/appointment", web.Source);
 
-                status = 200;
+                page.Status = 200;
                 LinkLabel retry = All(pane).OfType<LinkLabel>().Single(l => l.Text == "Retry");
                 typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(retry, new object[] { new LinkLabelLinkClickedEventArgs(retry.Links[0]) });
                 Until(() => web.LastNavigation.IsSuccess);
@@ -145,7 +131,7 @@ namespace LandaTro.Tests.AddIn
             }
             finally
             {
-                status = 200;
+                page.Status = 200;
                 AppSettings.DebugMode = false;
             }
         }
