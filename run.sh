@@ -42,7 +42,8 @@ PY
     dotnet build stubs/CrmServer/CrmServer.csproj -nologo -v q -clp:NoSummary
     shift; mono stubs/CrmServer/bin/Debug/net48/CrmServer.exe "$@" ;;
   addin)
-    dotnet build stubs/Host/Host.csproj -nologo -v q -clp:NoSummary
+    # The build's package restore must not go through a proxy meant for the add-in's run (README).
+    env -u http_proxy -u HTTP_PROXY dotnet build stubs/Host/Host.csproj -nologo -v q -clp:NoSummary
     shift; gui mono stubs/Host/bin/Debug/net48/Host.exe "$@" ;;
   update-server)
     # stubs/UpdateServer served as static files, plus an empty folder that answers the add-in's

@@ -246,7 +246,7 @@ namespace Host
                 case "read": o.WriteLine(Find(Root(w[1]), w[2]).Text); break;
                 case "check":
                     CheckBox box = Find(Root(w4[1]), w4[2]) as CheckBox ?? Fail<CheckBox>(w4[2] + " is no checkbox");
-                    box.Checked = w4[3] == "on";
+                    if (box.Checked != (w4[3] == "on")) Press(box, o); // as a user's click: Click and CheckedChanged both run
                     o.WriteLine(box.Name + " checked=" + box.Checked);
                     break;
                 case "closeform": ((Form)Root(w[1])).Close(); o.WriteLine("closed"); break;
