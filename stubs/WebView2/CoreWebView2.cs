@@ -11,6 +11,7 @@ using System.Net;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 
@@ -22,6 +23,7 @@ namespace Microsoft.Web.WebView2.Core
         private static readonly List<CoreWebView2> _instances = new List<CoreWebView2>();
 
         private readonly Control _owner;
+        private readonly SynchronizationContext _uiContext = SynchronizationContext.Current;
         private readonly Dictionary<string, object> _hostObjects = new Dictionary<string, object>();
         private readonly List<string> _executedScripts = new List<string>();
         private int _navigationId;
@@ -214,13 +216,15 @@ namespace Microsoft.Web.WebView2.Core
             return text.Length > 200 ? text.Substring(0, 200) : text;
         }
 
-        /// <summary>Runs an engine callback on the control's UI thread when it has a window, else right here.</summary>
+        /// <summary>Runs an engine callback on the UI thread, as the engine does: through the control's window, else
+        /// through the thread's synchronization context (right here when it has none).</summary>
         private void Post(Action action)
         {
             if (_owner.IsDisposed) return;
             if (!_owner.IsHandleCreated)
             {
-                action();
+                if (_uiContext != null) _uiContext.Post(state => { if (!_owner.IsDisposed) action(); }, null);
+                else action();
                 return;
             }
             try
