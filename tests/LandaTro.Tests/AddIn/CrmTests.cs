@@ -286,6 +286,7 @@ namespace LandaTro.Tests.AddIn
             }
             finally
             {
+                CrmStandIn.WaitForUpload(); // its worker reads the address again: the next test's must not reach it
                 f.AddIn.AppointmentList.Clear();
             }
         }
