@@ -39,7 +39,7 @@ namespace LandaTro.Tests.AddIn
 
         public void Dispose()
         {
-            CrmStandIn.WaitForUpload(); // newAppt and Send may have started an upload
+            CrmStandIn.WaitForUpload(); // an item event of the test may have started an upload
             AppSettings.CoreURL = "";
             f.AddIn.instanceSettingsList.RemoveAll(s => s.connectionName == "tp");
             Utils.ActiveContext = new ActiveContext();
