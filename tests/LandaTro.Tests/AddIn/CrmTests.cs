@@ -2,8 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using LandaTro.helpers;
@@ -22,10 +20,7 @@ namespace LandaTro.Tests.AddIn
 
         public CrmStandIn()
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            int port = LocalServer.FreePort();
             Url = "http://127.0.0.1:" + port + "/";
             string exe = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(CrmStandIn).Assembly.Location), "../../../../../stubs/CrmServer/bin/Debug/net48/CrmServer.exe"));
             process = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" --port " + port + " --dir \"" + Dir + "\"") { UseShellExecute = false, RedirectStandardOutput = true });
@@ -57,8 +52,8 @@ namespace LandaTro.Tests.AddIn
         }
     }
 
-    /// <summary>Add-in tests that file to the CRM stand-in.</summary>
-    public abstract class CrmTests : IClassFixture<CrmStandIn>
+    /// <summary>Add-in tests that file to the CRM stand-in; none leaves an upload running for the next test.</summary>
+    public abstract class CrmTests : IClassFixture<CrmStandIn>, IDisposable
     {
         protected readonly AddInFixture f;
         protected readonly CrmStandIn crm;
@@ -67,6 +62,12 @@ namespace LandaTro.Tests.AddIn
         {
             this.f = f;
             this.crm = crm;
+        }
+
+        /// <summary>The upload worker reads the webhook address again: the next test's must not reach it.</summary>
+        public void Dispose()
+        {
+            CrmStandIn.WaitForUpload();
         }
     }
 
@@ -286,7 +287,6 @@ namespace LandaTro.Tests.AddIn
             }
             finally
             {
-                CrmStandIn.WaitForUpload(); // its worker reads the address again: the next test's must not reach it
                 f.AddIn.AppointmentList.Clear();
             }
         }

@@ -20,14 +20,21 @@ namespace LandaTro.Tests.AddIn
 
         public LocalServer()
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            Url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-            probe.Stop();
+            Url = "http://127.0.0.1:" + FreePort() + "/";
             listener.Prefixes.Add(Url);
             listener.Start();
             thread = new Thread(Serve) { IsBackground = true };
             thread.Start();
+        }
+
+        /// <summary>A port on 127.0.0.1 that nothing listens on now.</summary>
+        public static int FreePort()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
         }
 
         protected virtual string Body(string path)
