@@ -1,6 +1,7 @@
 // Stand-in for the WebView2 browser engine's core object (Microsoft.Web.WebView2.Core.CoreWebView2).
 // No HTML engine: Navigate loads the URL with a plain HTTP GET and raises NavigationStarting,
-// WebResourceResponseReceived (real status and headers) and NavigationCompleted; host objects given to
+// WebResourceResponseReceived (real status and headers) and NavigationCompleted (LaunchingExternalUriScheme
+// for another app's scheme, where no consent dialog is shown and nothing opens); host objects given to
 // AddHostObjectToScript are kept so a caller can reach them as the page would (HostObjects,
 // InvokeHostObject); scripts given to ExecuteScriptAsync are recorded (ExecutedScripts) and answer "null".
 using System;
@@ -20,6 +21,7 @@ namespace Microsoft.Web.WebView2.Core
     public class CoreWebView2
     {
         private const int LoadTimeoutMs = 10000;
+        private static readonly string[] PageSchemes = { "http", "https", "about", "file", "data", "blob", "javascript" };
         private static readonly List<CoreWebView2> _instances = new List<CoreWebView2>();
 
         private readonly Control _owner;
@@ -106,6 +108,13 @@ namespace Microsoft.Web.WebView2.Core
             NavigationStarting?.Invoke(this, starting);
             if (starting.Cancel)
             {
+                Post(() => Complete(id, null, null, CoreWebView2WebErrorStatus.OperationCanceled));
+                return;
+            }
+
+            if (Array.IndexOf(PageSchemes, target.Scheme) < 0)
+            {
+                LaunchingExternalUriScheme?.Invoke(this, new CoreWebView2LaunchingExternalUriSchemeEventArgs { Uri = target.AbsoluteUri });
                 Post(() => Complete(id, null, null, CoreWebView2WebErrorStatus.OperationCanceled));
                 return;
             }

@@ -20,6 +20,7 @@ namespace LandaTro.WebView
         private const int InvalidStateRetryDelayMs = 500;
 
         private bool _initInProgress;
+        private Task _initTask;
 
         public static string DefaultUserAgent
         {
@@ -202,7 +203,7 @@ namespace LandaTro.WebView
             _initInProgress = true;
             try
             {
-                var initTask = asyncInitializeWebView();
+                var initTask = _initTask = asyncInitializeWebView();
                 // A timeout here returns false while initTask may still be running. WebViewHealth
                 // has already been marked unavailable by then.
                 if (!WaitForTaskOnUiThread(initTask, sender, DefaultInitializationTimeoutMs, surface))
@@ -239,9 +240,10 @@ namespace LandaTro.WebView
             logInfo($"TryEnsureCoreWebView2 waiting on in-progress init ({sender})", true);
             var sw = Stopwatch.StartNew();
 
-            // The loop stops as soon as the outer attempt clears the flag, whether that attempt
-            // succeeded or failed. The caller then gets true only if CoreWebView2 exists.
-            while (_initInProgress && CoreWebView2 == null)
+            // The loop stops as soon as the outer attempt clears the flag or its task ends,
+            // whether that attempt succeeded or failed. The caller then gets true only if
+            // CoreWebView2 exists.
+            while (_initInProgress && CoreWebView2 == null && !_initTask.IsCompleted)
             {
                 Application.DoEvents();
                 Thread.Sleep(25);

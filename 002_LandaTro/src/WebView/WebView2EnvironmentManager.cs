@@ -14,6 +14,7 @@ namespace LandaTro.WebView
         private static readonly object Sync = new object();
         private static CoreWebView2Environment _environment;
         private static Task<CoreWebView2Environment> _createTask;
+        private static int _generation;
 
         public static Task<CoreWebView2Environment> GetOrCreateEnvironmentAsync()
         {
@@ -35,9 +36,8 @@ namespace LandaTro.WebView
 
         private static async Task<CoreWebView2Environment> CreateEnvironmentAsync()
         {
-            bool disableWebSecurity = AppConstants.AccType == AcceleratorType.Lite;
+            int generation = _generation;
             string browserArgs =
-                (disableWebSecurity ? "--disable-web-security " : "") +
                 "--allow-insecure-localhost " +
                 "--allow-running-insecure-content " +
                 "--disable-features=msForceBrowserSignIn,msSpeechRecognitionServiceUseCetoService " +
@@ -53,12 +53,11 @@ namespace LandaTro.WebView
 
             lock (Sync)
             {
-                _environment = env;
+                // A reset while this task ran discards its environment.
+                if (generation == _generation) _environment = env;
             }
 
-            WebView2.logger.Info(
-                "WebView2EnvironmentManager: shared environment created (disableWebSecurity=" +
-                disableWebSecurity + ")");
+            WebView2.logger.Info("WebView2EnvironmentManager: shared environment created");
             return env;
         }
 
@@ -68,6 +67,7 @@ namespace LandaTro.WebView
             {
                 _environment = null;
                 _createTask = null;
+                _generation++;
             }
 
             WebView2.logger.Info("WebView2EnvironmentManager: environment reset");

@@ -11,12 +11,14 @@ namespace LandaTro.WebView
     /// Shared wiring for WebView2 external-link / external-URI scheme handling.
     /// Attach once per <see cref="CoreWebView2"/>.
     ///
-    /// Navigations to external schemes (mailto:, msteams:, ...) and local files
-    /// are canceled in the embedded host and handed to the shell instead.
+    /// Navigations to mailto: and msteams: and to local files are canceled in the
+    /// embedded host and handed to the shell instead; WebView2 asks the user before
+    /// it opens any other external scheme.
     /// </summary>
     internal sealed class WebViewExternalUriHandler
     {
         private const int MaxUriLength = 32768;
+        private static readonly string[] DirectLaunchSchemes = { "mailto", "msteams" };
 
         private readonly Action<string> _logInfo;
         private readonly Action<string> _logError;
@@ -47,9 +49,11 @@ namespace LandaTro.WebView
         /// <summary>
         /// After external URI launch, WebView2 may report the original navigation
         /// as aborted or canceled even though we canceled navigation ourselves.
+        /// The navigation has ended, so the URI launched for it is forgotten.
         /// </summary>
         public bool ShouldIgnoreNavigationFailure(CoreWebView2NavigationCompletedEventArgs e)
         {
+            _launchedUri = null;
             if (e == null || e.IsSuccess)
             {
                 _ignoreNextNavigationFailure = false;
@@ -79,7 +83,7 @@ namespace LandaTro.WebView
                 return;
             }
 
-            if (!IsExternalScheme(e.Uri)) return;
+            if (!IsDirectLaunchScheme(e.Uri)) return;
 
             _ignoreNextNavigationFailure = true;
             e.Cancel = true;
@@ -93,6 +97,7 @@ namespace LandaTro.WebView
 
             _ignoreNextNavigationFailure = true;
             _logInfo?.Invoke("Launching external URI scheme: " + e.Uri);
+            if (!IsDirectLaunchScheme(e.Uri)) return; // WebView2's own prompt asks the user
 
             if (string.IsNullOrEmpty(_launchedUri) || !string.Equals(_launchedUri, e.Uri, StringComparison.OrdinalIgnoreCase))
             {
@@ -108,7 +113,7 @@ namespace LandaTro.WebView
             if (e == null || string.IsNullOrEmpty(e.Uri)) return;
 
             // New windows are not supported in the embedded host. http(s)
-            // targets open in the user's browser, files and external schemes
+            // targets open in the user's browser, files, mailto: and msteams:
             // go to the shell; anything else is left to WebView2.
             if (IsHttpOrHttps(e.Uri))
             {
@@ -126,10 +131,9 @@ namespace LandaTro.WebView
                 return;
             }
 
-            if (IsExternalScheme(e.Uri))
+            if (IsDirectLaunchScheme(e.Uri))
             {
                 e.Handled = true;
-                _ignoreNextNavigationFailure = true;
                 _logInfo?.Invoke("New window requested for external URI: " + e.Uri);
                 TryLaunch(e.Uri);
             }
@@ -137,7 +141,7 @@ namespace LandaTro.WebView
 
         private bool TryLaunch(string uriString)
         {
-            if (!IsExternalScheme(uriString)) return false;
+            if (!IsDirectLaunchScheme(uriString)) return false;
             return TryOpenWithShell(uriString);
         }
 
@@ -215,6 +219,12 @@ namespace LandaTro.WebView
         {
             return Uri.TryCreate(uriString, UriKind.Absolute, out Uri uri)
                 && string.Equals(uri.Scheme, Uri.UriSchemeFile, StringComparison.OrdinalIgnoreCase);
+        }
+
+        private static bool IsDirectLaunchScheme(string uriString)
+        {
+            return IsExternalScheme(uriString)
+                && Array.IndexOf(DirectLaunchSchemes, new Uri(uriString).Scheme.ToLowerInvariant()) >= 0;
         }
 
         internal static bool IsExternalScheme(string uriString)
