@@ -558,6 +558,10 @@ namespace LandaTro.WinUI
                     }));
                 });
             }
+            else
+            {
+                BeginInvoke(new Action(() => ((Microsoft.Office.Interop.Outlook._MailItem)oMsg).Display(false)));
+            }
 
             consolelog("VSTO: newEmail END");
             return true;
@@ -756,12 +760,13 @@ namespace LandaTro.WinUI
                 if (bIsTaggedB)
                 {
                     int bodysize = CurrentMailItem.HTMLBody.Length;
-                    CurrentMailItem.HTMLBody = Regex.Replace(CurrentMailItem.HTMLBody, tagPattern, AppConstants.Empty);
-                    int bodysizeafter = CurrentMailItem.HTMLBody.Length;
+                    string untagged = Regex.Replace(CurrentMailItem.HTMLBody, tagPattern, AppConstants.Empty);
+                    int bodysizeafter = untagged.Length;
                     if (
                         (bodysize - bodysizeafter) < 100
                         )
                     {
+                        CurrentMailItem.HTMLBody = untagged;
                         CurrentMailItem.Save();
                     }
                 }
@@ -774,14 +779,14 @@ namespace LandaTro.WinUI
                 {
 
                     int bodysize = CurrentMailItem.Body.Length;
-                    CurrentMailItem.Body = Regex.Replace(CurrentMailItem.Body, tagPattern, AppConstants.Empty);
+                    string untagged = Regex.Replace(CurrentMailItem.Body, tagPattern, AppConstants.Empty);
 
-                    CurrentMailItem.Save();
-                    int bodysizeafter = CurrentMailItem.Body.Length;
+                    int bodysizeafter = untagged.Length;
                     if (
                         (bodysize - bodysizeafter) < 100
                         )
                     {
+                        CurrentMailItem.Body = untagged;
                         CurrentMailItem.Save();
                     }
                 }
@@ -818,8 +823,8 @@ namespace LandaTro.WinUI
                 JObject contextData = JObject.Parse(_data);
                 string _IDstring = contextData["entity"]["screenMetadata"]["entitytag"].ToString();
                 SetTag(oMsg, AppSettings.TagAreaIsSubject, _IDstring);
-                BeginInvoke(new Action(() => ((Microsoft.Office.Interop.Outlook._MailItem)oMsg).Display((object)false)));
             }
+            BeginInvoke(new Action(() => ((Microsoft.Office.Interop.Outlook._MailItem)oMsg).Display((object)false)));
                 
             return true;
         }

@@ -12,7 +12,7 @@ namespace LandaTro.WinUI
     {
         private static readonly Lazy<ILog> _logger = new Lazy<ILog>(() => LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType));
         public static ILog logger => _logger.Value;
-        static System.Timers.Timer timerQueueUpdate = new System.Timers.Timer() { Interval = 6000 };
+        System.Timers.Timer timerQueueUpdate = new System.Timers.Timer() { Interval = 6000 };
         private Label lblUserAgent;
         private System.Windows.Forms.TextBox txtUserAgent;
         private System.Windows.Forms.Button btnSetDefaultUA;

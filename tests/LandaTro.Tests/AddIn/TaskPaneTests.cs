@@ -157,6 +157,11 @@ namespace LandaTro.Tests.AddIn
                 Assert.DoesNotContain(web.ExecutedScripts, js => js.Contains(hidden.EntryID));
                 Ts(f.AddIn.TaskPaneControl, "SelectionChange");
                 Assert.Contains(web.ExecutedScripts, js => js.Contains(hidden.EntryID));
+
+                bool? asked = null;
+                web.LaunchingExternalUriScheme += (s, e) => asked = !e.Cancel;
+                web.Navigate("ms-settings:display"); // another app's scheme: WebView2 asks the user first
+                Assert.True(asked);
             }
             finally
             {
@@ -219,6 +224,9 @@ namespace LandaTro.Tests.AddIn
                 Ts(pane, "removeTag", "[CRM:,]");
                 Assert.Equal("Plain ", plain.Subject);
                 Assert.DoesNotContain("[CRM:", plain.Body);
+                plain.Body = "Dear Ben [CRM: see the notes" + new string('.', 120) + "]";
+                Ts(pane, "removeTag", "[CRM:,]"); // would remove over 100 characters: the body stays
+                Assert.StartsWith("Dear Ben [CRM: see the notes", plain.Body);
             }
             finally
             {
@@ -250,6 +258,9 @@ namespace LandaTro.Tests.AddIn
                 MailItem created = (MailItem)f.Session.ActiveInspector.CurrentItem;
                 Assert.Equal("Acme buyer@acme.example", created.Subject + " " + created.To);
                 Assert.Contains("[CRM:ACC-42]", created.HTMLBody);
+                f.Session.ActiveInspector.Close(OlInspectorClose.olDiscard);
+                Ts(pane, "newEmail", "");
+                Until(() => f.Session.ActiveInspector.CurrentItem != compose);
                 f.Session.ActiveInspector.Close(OlInspectorClose.olDiscard);
 
                 Ts(pane, "newAppt", Data);
