@@ -320,7 +320,7 @@ namespace LandaTro
         public bool isAddToCRMFlagSet(IRibbonControl control)
         {
             AppointmentItem appt = GetInspectorAppointment(control);
-            return appt != null && appt.Body != null && appt.Body.IndexOf(CRMFlag) > 0;
+            return appt != null && appt.Body != null && appt.Body.IndexOf(CRMFlag) >= 0;
         }
 
         /// <summary>

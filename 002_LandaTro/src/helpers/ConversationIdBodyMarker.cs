@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Net;
 using System.Text.RegularExpressions;
 using Outlook = Microsoft.Office.Interop.Outlook;
 
@@ -190,8 +191,8 @@ namespace LandaTro.helpers
             var matches = new List<OutlookConversationContext>();
 
             // The HTML body is scanned first, so its matches win over the plain body when both
-            // hold the same marker.
-            CollectMatches(htmlBody, matches);
+            // hold the same marker. Decoding finds the HTML-encoded marker as well as a raw one.
+            CollectMatches(WebUtility.HtmlDecode(htmlBody), matches);
             CollectMatches(plainBody, matches);
 
             if (matches.Count == 0)
@@ -352,15 +353,16 @@ namespace LandaTro.helpers
                     var htmlBody = mailItem.HTMLBody ?? string.Empty;
                     // A second guard: even a marker for a different conversation ID in this
                     // mailbox blocks a new one.
-                    if (ContainsMarkerForMailbox(htmlBody, mailboxEmail))
+                    if (ContainsMarkerForMailbox(WebUtility.HtmlDecode(htmlBody), mailboxEmail))
                     {
                         return false;
                     }
 
                     // Hidden through several CSS rules plus aria-hidden, so the marker stays out
-                    // of sight in clients that ignore some of them.
+                    // of sight in clients that ignore some of them. HTML-encoded, so no parser
+                    // takes it for a tag and strips it.
                     var hiddenBlock = "<div style=\"display:none!important;font-size:0;line-height:0;max-height:0;overflow:hidden\" aria-hidden=\"true\">" +
-                                      markerText +
+                                      WebUtility.HtmlEncode(markerText) +
                                       "</div>";
 
                     if (htmlBody.IndexOf("</body>", StringComparison.OrdinalIgnoreCase) >= 0)

@@ -146,8 +146,9 @@ namespace LandaTro.helpers
 
                     // Only a "+" prefix counts as a country code here, even though the search
                     // pattern allows it without one; the first 2 to 5 digit group, with or without
-                    // parentheses, is taken as the area code.
-                    var phoneParts = Regex.Match(fullRaw, @"^(?<cc>\+\d{1,4})?\s*(\(?(?<area>\d{2,5})\)?\s*)?(?<number>.+)$");
+                    // parentheses, is taken as the area code when a number of at least five characters,
+                    // starting with a digit, follows it, so "555 1234" stays one local number.
+                    var phoneParts = Regex.Match(fullRaw, @"^(?<cc>\+\d{1,4})?\s*(\(?(?>(?<area>\d{2,5}))\)?\s*(?=\d[\d\s]{4}))?(?<number>.+)$");
                     if (phoneParts.Success)
                     {
                         countryCode = phoneParts.Groups["cc"].Value.Trim();

@@ -103,16 +103,15 @@ namespace LandaTro.helpers
         }
 
         /// <summary>
-        /// Parsing goes through Int16, so a stored value outside -32768 to 32767 or that is not a
-        /// number throws.
+        /// A stored value that is not a number, or is outside the int range, throws.
         /// </summary>
         internal static int GetValue(int propValue, string key)
         {
             int value = propValue;
             string _tempValue = GetRegistryValueFromSystem(key, blnDefaultValueToBeRead: false);
-            if (!string.IsNullOrEmpty(_tempValue) && value != Convert.ToInt16(_tempValue))
+            if (!string.IsNullOrEmpty(_tempValue) && value != Convert.ToInt32(_tempValue))
             {
-                return Convert.ToInt16(_tempValue);
+                return Convert.ToInt32(_tempValue);
             }
             else
             {
@@ -163,8 +162,8 @@ namespace LandaTro.helpers
                         if (_tempValue != null)
                         {
                             _strValueToreturn = _tempValue.ToString();
-                            myRegKey.Close();
                         }
+                        myRegKey.Close();
                     }
                 }
                 else
@@ -218,10 +217,7 @@ namespace LandaTro.helpers
                             _value = key.GetValue(strElementToRead);
                         }
 
-                        if (_value != null)
-                        {
-                            key.Close();
-                        }
+                        key.Close();
                     }
 
                 }

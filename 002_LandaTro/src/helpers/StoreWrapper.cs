@@ -108,14 +108,22 @@ namespace LandaTro.helpers {
                 logInfo("Sentitems_ItemAdd email ConversationID:" + MItem.ConversationID);
                 logInfo("Sentitems_ItemAdd ToFileQueue:" + this.ParentObj.ToFileQueue.Count.ToString());
 
-                // The whole queue is drained into this one sent message; subjectflag and toflag
-                // are only logged, never compared.
-                while (this.ParentObj.ToFileQueue.Count > 0)
+                // The first entry whose subjectflag matches this sent message is filed with it;
+                // the others go back to the queue, in their order, for their own message. toflag
+                // is only logged, as Outlook may resolve the recipients while sending.
+                bool filed = false;
+                for (int pending = this.ParentObj.ToFileQueue.Count; pending > 0; pending--)
                 {
                     var queueValue = this.ParentObj.ToFileQueue.Dequeue();
 
                     logInfo("Sentitems_ItemAdd ?:" + queueValue.subjectflag + "=" + MItem.Subject);
-                    logInfo("Sentitems_ItemAdd ??:" + queueValue.toflag + "=" + MItem.To.ToString());
+                    logInfo("Sentitems_ItemAdd ??:" + queueValue.toflag + "=" + MItem.To);
+                    if (filed || queueValue.subjectflag != MItem.Subject)
+                    {
+                        this.ParentObj.ToFileQueue.Enqueue(queueValue);
+                        continue;
+                    }
+                    filed = true;
 
                     if (MItem.To != null)
                         th = MItem.To.ToString();
@@ -151,7 +159,7 @@ namespace LandaTro.helpers {
         {
             callogInfo("_CalendarItems_ItemChange");
             var appt = Item as Microsoft.Office.Interop.Outlook.AppointmentItem;
-            if (appt.Body != null && appt.Body != "" && appt.Body.IndexOf(ParentObj.CRMFlag) > 0)
+            if (appt.Body != null && appt.Body != "" && appt.Body.IndexOf(ParentObj.CRMFlag) >= 0)
             {
                 Appointment ourAppt = ParentObj.buildOurAppt(Item as Microsoft.Office.Interop.Outlook.AppointmentItem);
                 callogInfo("_CalendarItems_ItemChange:");
@@ -189,7 +197,7 @@ namespace LandaTro.helpers {
         {
             callogInfo("_CalendarItems_ItemAdd #1");
             var appt = Item as Microsoft.Office.Interop.Outlook.AppointmentItem;
-            if (appt.Body != null && appt.Body != "" && appt.Body.IndexOf(ParentObj.CRMFlag) > 0)
+            if (appt.Body != null && appt.Body != "" && appt.Body.IndexOf(ParentObj.CRMFlag) >= 0)
             {
                 Appointment ourAppt = ParentObj.buildOurAppt(Item as Microsoft.Office.Interop.Outlook.AppointmentItem);
                 callogInfo("_CalendarItems_ItemAdd #2");
@@ -209,7 +217,7 @@ namespace LandaTro.helpers {
             if (MoveTo.Name == "Deleted Items")
             {
                 var appt = Item as Microsoft.Office.Interop.Outlook.AppointmentItem;
-                if (appt.Body != null && appt.Body != "" && appt.Body.IndexOf(ParentObj.CRMFlag) > 0)
+                if (appt.Body != null && appt.Body != "" && appt.Body.IndexOf(ParentObj.CRMFlag) >= 0)
                 {
                     Appointment ourAppt = ParentObj.buildOurAppt(Item as Microsoft.Office.Interop.Outlook.AppointmentItem);
                     ourAppt.deleted = true;

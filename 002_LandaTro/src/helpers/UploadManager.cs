@@ -165,6 +165,7 @@ namespace LandaTro.helpers
 				UploadManager.logInfo("UploadManager found file: " + fileToProcess, true);
 				string json = null;
 				string jsonmsg = string.Empty;
+				TimeoutWebClient wc = null;
 				try
 				{
 					json = File.ReadAllText(fileToProcess);
@@ -186,7 +187,7 @@ namespace LandaTro.helpers
 				{
                     fi = JsonConvert.DeserializeObject<QueuedItem>(json);
                     string msgFilePath = Utils.get_sentqueue_path(true) + "\\" + fi.outlookentryid + ".msg";
-                    TimeoutWebClient wc = new TimeoutWebClient();
+                    wc = new TimeoutWebClient();
                     if (AppConstants.AccType == AcceleratorType.Plus)
                     {
                         wc.Headers.Add(System.Net.HttpRequestHeader.Authorization, authorization);
@@ -324,6 +325,10 @@ namespace LandaTro.helpers
 					logger.Error("UploadManager fileemail ERROR:" + ex.Message + " StackTrace : " + Utils.ExcludeFilePath(ex.StackTrace) + " Url - " + fileemail_url);
 					logInfo("UploadManager fileemail Exception: " + ex.Message, true);
 					fileemail_url = "";
+				}
+				finally
+				{
+					if (wc != null) wc.Dispose();
 				}
 			}
 			AppConstants.EmailUpload = true;

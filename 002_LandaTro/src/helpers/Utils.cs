@@ -88,6 +88,7 @@ namespace LandaTro.helpers
         {
             get
             {
+                WebClient wc = null;
                 try
                 {
                     if (AppConstants.NewVersion != null)
@@ -103,7 +104,7 @@ namespace LandaTro.helpers
                         return new Version();
                     }
 
-                    WebClient wc = new WebClient();
+                    wc = new WebClient();
                     // Forces TLS 1.2 before the download. This setting is process-wide, so it also
                     // applies to every later ServicePointManager connection.
                     Utils.SelfSigned();
@@ -128,6 +129,10 @@ namespace LandaTro.helpers
                     // After a failure an empty Version is cached, so later reads skip the download
                     // for the rest of the session and IsNewVersionAvailable stays false.
                     AppConstants.NewVersion = new Version();
+                }
+                finally
+                {
+                    if (wc != null) wc.Dispose();
                 }
 
                 return new Version();
@@ -234,7 +239,9 @@ namespace LandaTro.helpers
                     Utils.logInfo("IsEmbeddedAttachment strATTACH_CONTENT_ID:" + strATTACH_CONTENT_ID);                    
                 }
 
-				string strATTACH_CONTENT_LOCATION = attachment.PropertyAccessor.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x3713001E").ToString();
+				// Inline images seldom carry a content location, so a missing one reads as empty.
+				string strATTACH_CONTENT_LOCATION = "";
+				try { strATTACH_CONTENT_LOCATION = attachment.PropertyAccessor.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x3713001E").ToString(); } catch { }
 				if (strATTACH_CONTENT_LOCATION != null && strATTACH_CONTENT_LOCATION != "")
 				{
 					Utils.logInfo("IsEmbeddedAttachment strATTACH_CONTENT_LOCATION:" + strATTACH_CONTENT_LOCATION);
@@ -404,7 +411,7 @@ namespace LandaTro.helpers
             string fileName = "";
 
             using (FileStream fs =
-                new FileStream(imagePath, FileMode.Open))
+                new FileStream(imagePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 byte[] imageBytes = new byte[fs.Length];
                 fs.Position = 0;

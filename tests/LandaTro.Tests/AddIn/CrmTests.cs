@@ -123,7 +123,7 @@ namespace LandaTro.Tests.AddIn
             MailItem sent = f.Session.GetDefaultFolder(OlDefaultFolders.olFolderSentMail).Items.Cast<MailItem>().Single(m => m.Subject == subject);
             Assert.Equal("account", sent.Categories);
             Assert.Equal("A-100", sent.UserProperties.Find("CRM Id").Value);
-            Assert.Contains("<<CTCONV:test.user@example.com|" + sent.ConversationID + ">>", sent.HTMLBody);
+            Assert.Contains("<<CTCONV:test.user@example.com|" + sent.ConversationID + ">>", sent.Body); // the HTML as read, not parsed away as a tag
             Assert.Empty(f.AddIn.ToFileQueue);
             Assert.Empty(Directory.GetFiles(QueueFolder, "*.json"));
             Assert.Empty(Directory.GetDirectories(Utils.getLocalAppFolder(""), "_temp_*")); // no attachment left to retry
@@ -133,10 +133,32 @@ namespace LandaTro.Tests.AddIn
         }
 
         [Fact]
+        public void EachSentMailIsFiledWithItsOwnQueueEntry()
+        {
+            MailItem waiting = f.Session.AddReceivedMail("Still sending " + Guid.NewGuid().ToString("N"), "text", "Ben Cole", "ben.cole@example.org");
+            MailItem mail = (MailItem)f.Session.CreateItem(OlItemType.olMailItem);
+            mail.To = "carl.dahl@example.org";
+            mail.Subject = "Order " + Guid.NewGuid().ToString("N");
+            Inspector inspector = f.Session.OpenInspector(mail);
+            Connected("fileemail", () =>
+            {
+                Utils.ActiveContext = new ActiveContext { connection = "crm-test", entity = "contact", entityid = "C-7" };
+                f.AddIn.QueueToFile(waiting, false, true); // queued, its Sent Items copy not there yet
+                Utils.ActiveContext = new ActiveContext { connection = "crm-test", entity = "account", entityid = "A-100" };
+                f.Ribbon.btnCustomSendAndFile_Click(new RibbonControl("btnCustomSendAndFile", inspector));
+                CrmStandIn.WaitForUpload();
+            });
+            QueuedItem left = f.AddIn.ToFileQueue.Dequeue();
+            Assert.Equal(waiting.Subject + " C-7", left.subjectflag + " " + left.entityid);
+            Assert.Empty(f.AddIn.ToFileQueue);
+            Assert.Equal("A-100", JObject.Parse(File.ReadAllText(crm.Files("emails").Single(p => File.ReadAllText(p).Contains(mail.Subject))))["entityid"]);
+        }
+
+        [Fact]
         public void SaveEmailFilesTheSelectedMailWithItsPhoneNumbers()
         {
             string subject = "Call back " + Guid.NewGuid().ToString("N");
-            MailItem mail = f.Session.AddReceivedMail(subject, "Please call Tel: +44 20 7946 0000, see https://example.org/offer", "Anna Berg", "anna.berg@example.org");
+            MailItem mail = f.Session.AddReceivedMail(subject, "Please call Tel: +44 20 7946 0000 or 555 1234, see https://example.org/offer", "Anna Berg", "anna.berg@example.org");
             AppSettings.EnablePhoneNumberParse = true;
             try
             {
@@ -155,7 +177,7 @@ namespace LandaTro.Tests.AddIn
             JObject email = crm.Files("emails").Select(p => JObject.Parse(File.ReadAllText(p))).Single(j => j.ToString().Contains(subject));
             JToken data = email["emaildata"]["EmailList"][0];
             Assert.Equal("anna.berg@example.org", (string)data["from"]["emailAddress"]);
-            Assert.Equal("+44 (20) 7946 0000", (string)data["phoneNumbers"][0]["number"]);
+            Assert.Equal(new[] { "+44 (20) 7946 0000", "555 1234" }, data["phoneNumbers"].Select(p => (string)p["number"]).ToArray());
             Assert.Equal("https://example.org/offer", (string)data["urls"][0]["link"]);
             Assert.NotNull(mail.UserProperties.Find("CRM Status"));
             Assert.Empty(Directory.GetFiles(QueueFolder, "*.json"));
