@@ -21,6 +21,7 @@ namespace LandaTro.Tests.SupportBot
         const string VstoKey = @"SOFTWARE\Microsoft\VSTO Runtime Setup\v4";
         static readonly string AddinKey = Office + @"\Outlook\Addins\" + AppConstants.ZalnoFenOutlookAddOnNew;
         static readonly string LocalData = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+        static readonly string RoamingData = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
         readonly string installFolder = Path.Combine(LocalData, "CRM Together", "LandaTro");
         readonly string vsto;
         readonly ResourceManager texts = new ResourceManager("AcceleratorOutlookBot.Properties.strings", typeof(frmMain).Assembly);
@@ -50,7 +51,7 @@ namespace LandaTro.Tests.SupportBot
             foreach (string name in new[] { "OutlookVersion", "AutoFix", "AutoFixTriggeredDate", "AutoFixTriggeredRetryCount", "DiagnosticsLastRun" })
                 RegistryHelper.DeleteRegistryValue(DiRegistries.CurrentUser, AppConstants.HKCU_LandaTroConfig, name);
             AppSettings.AutoStartDelete();
-            foreach (string folder in new[] { Path.Combine(LocalData, "CRM Together"), Path.Combine(LocalData, "Apps"), Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "CRM Together") })
+            foreach (string folder in new[] { Path.Combine(LocalData, "CRM Together"), Path.Combine(LocalData, "Apps"), Path.Combine(RoamingData, "CRM Together"), Path.Combine(RoamingData, "ZalnoFen") })
                 if (Directory.Exists(folder))
                     Directory.Delete(folder, true);
         }
@@ -180,6 +181,18 @@ namespace LandaTro.Tests.SupportBot
             Click("btnCheckManifest");
             Assert.Equal(vsto + "|vstolocal", AddinValue("Manifest"));
             Assert.Contains("FIXED: Added |vstolocal suffix", Output);
+        }
+
+        [Fact]
+        public void CheckManifest_PointsAtRelocatedManifest_AndKeepsIt()
+        {
+            string relocated = Path.Combine(RoamingData, "ZalnoFen", "LandaTro.vsto");
+            Directory.CreateDirectory(Path.GetDirectoryName(relocated));
+            File.Move(vsto, relocated);
+            SetAddinValue("Manifest", vsto);
+            Click("btnCheckManifest");
+            Assert.Equal(relocated + "|vstolocal", AddinValue("Manifest"));
+            Assert.DoesNotContain(vsto + "|vstolocal", Output);
         }
 
         [Fact]

@@ -394,6 +394,7 @@ namespace AcceleratorOutlookBot.Helper
                                                     {
                                                         writeKey.SetValue("Manifest", fixedPath, RegistryValueKind.String);
                                                         result.AppendLine($"FIXED: Updated Manifest to: {fixedPath}");
+                                                        manifestPath = fixedPath;
                                                     }
                                                 }
                                             }
