@@ -195,6 +195,18 @@ namespace LandaTro.Tests.SupportBot
             Assert.DoesNotContain(vsto + "|vstolocal", Output);
         }
 
+        // The installer's usual form: a file URL, with the space of "CRM Together" escaped.
+        [Fact]
+        public void CheckManifest_ReportsManifestRegisteredAsFileUrl()
+        {
+            string manifest = new Uri(vsto).AbsoluteUri + "|vstolocal";
+            SetAddinValue("Manifest", manifest);
+            Click("btnCheckManifest");
+            Assert.Contains("✓ Manifest file exists", Output);
+            Assert.Contains("Manifest Valid: True", Output);
+            Assert.Equal(manifest, AddinValue("Manifest"));
+        }
+
         [Fact]
         public void ClearClickOnceCache_DeletesCachedApps()
         {

@@ -558,7 +558,7 @@ namespace AcceleratorOutlookBot.Helper
                 // Check if it's a file:// URL
                 if (cleanPath.StartsWith("file://"))
                 {
-                    cleanPath = cleanPath.Substring(7); // Remove "file://" prefix
+                    cleanPath = new Uri(cleanPath).LocalPath; // Remove "file://" prefix and escapes
                 }
                 
                 // Check if it's a valid file path
@@ -591,7 +591,7 @@ namespace AcceleratorOutlookBot.Helper
                 // Remove file:// prefix if present
                 if (cleanPath.StartsWith("file://"))
                 {
-                    cleanPath = cleanPath.Substring(7);
+                    cleanPath = new Uri(cleanPath).LocalPath;
                 }
                 
                 // If the file doesn't exist, try to find it in common locations
@@ -692,7 +692,7 @@ namespace AcceleratorOutlookBot.Helper
                 // Check if it's a file:// URL
                 if (cleanPath.StartsWith("file://"))
                 {
-                    cleanPath = cleanPath.Substring(7);
+                    cleanPath = new Uri(cleanPath).LocalPath;
                     result.AppendLine("Manifest uses file:// protocol");
                 }
                 
@@ -931,7 +931,7 @@ namespace AcceleratorOutlookBot.Helper
                 string cleanPath = manifestPath.Replace("|vstolocal", "");
                 if (cleanPath.StartsWith("file://"))
                 {
-                    cleanPath = cleanPath.Substring(7);
+                    cleanPath = new Uri(cleanPath).LocalPath;
                 }
                 
                 // Check if it's an Internet URL
