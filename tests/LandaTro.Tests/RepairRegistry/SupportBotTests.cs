@@ -195,14 +195,17 @@ namespace LandaTro.Tests.SupportBot
             Assert.DoesNotContain(vsto + "|vstolocal", Output);
         }
 
-        // The installer's usual form: a file URL, with the space of "CRM Together" escaped.
+        // The installer's usual form: a file URL, with the space of "CRM Together" escaped, to a
+        // manifest signed inside its XML.
         [Fact]
-        public void CheckManifest_ReportsManifestRegisteredAsFileUrl()
+        public void CheckManifest_ReportsSignedManifestRegisteredAsFileUrl()
         {
+            File.Copy(Path.Combine(Path.GetDirectoryName(typeof(SupportBotTests).Assembly.Location), "RepairRegistry", "SignedManifest.vsto"), vsto, true);
             string manifest = new Uri(vsto).AbsoluteUri + "|vstolocal";
             SetAddinValue("Manifest", manifest);
             Click("btnCheckManifest");
             Assert.Contains("✓ Manifest file exists", Output);
+            Assert.Contains("Certificate Subject: CN=LandaTro Test Publisher", Output);
             Assert.Contains("Manifest Valid: True", Output);
             Assert.Equal(manifest, AddinValue("Manifest"));
         }

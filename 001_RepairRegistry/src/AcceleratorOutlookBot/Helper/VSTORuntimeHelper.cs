@@ -1578,6 +1578,15 @@ namespace AcceleratorOutlookBot.Helper
         {
             try
             {
+                // A deployment manifest is signed inside its XML: the certificate is in the signature's KeyInfo
+                if (filePath.EndsWith(".vsto", StringComparison.OrdinalIgnoreCase) || filePath.EndsWith(".manifest", StringComparison.OrdinalIgnoreCase))
+                {
+                    var manifest = new System.Xml.XmlDocument();
+                    manifest.Load(filePath);
+                    var certificateNode = manifest.GetElementsByTagName("X509Certificate", "http://www.w3.org/2000/09/xmldsig#")[0];
+                    return certificateNode == null ? null : new System.Security.Cryptography.X509Certificates.X509Certificate2(Convert.FromBase64String(certificateNode.InnerText));
+                }
+
                 // Try to load certificate from file (if it's a signed executable/DLL)
                 var certificate = new System.Security.Cryptography.X509Certificates.X509Certificate2(filePath);
                 return certificate;
