@@ -78,9 +78,8 @@ namespace AcceleratorOutlookBot.Helper
                         dt = Convert.ToDateTime(RegistryHelper.GetRegistryValue(DiRegistries.CurrentUser, AppConstants.HKCU_LandaTroConfig, "DiagnosticsLastRun", DateTime.Now));
                         break;
                 }
-                // The format uses "hh", a 12-hour clock with no AM/PM marker, so 14:30 and 02:30
-                // on the same day both show as "02:30".
-                return string.Format(strings.DiagnosticsLastRun, dt.ToString("dd MMM yyyy hh:mm"));
+                // The format uses "HH", a 24-hour clock, as it carries no AM/PM marker.
+                return string.Format(strings.DiagnosticsLastRun, dt.ToString("dd MMM yyyy HH:mm"));
             }
             // Value is stored as given. The getter parses it with Convert.ToDateTime, so it must
             // be a date string in a form the current culture can parse.
