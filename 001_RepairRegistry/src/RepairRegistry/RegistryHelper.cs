@@ -95,9 +95,7 @@ namespace RepairRegistry
                             objValue = rk.GetValue(strElementToRead);
                         }
 
-                        // The key is closed only when a value was found.
-                        if (objValue != null)
-                            rk.Close();
+                        rk.Close();
                     }
                 }
             }
@@ -223,9 +221,9 @@ namespace RepairRegistry
                         if (objValue != null)
                         {
                             blnResult = true;
-
-                            rk.Close();
                         }
+
+                        rk.Close();
                     }
                 }
             }
