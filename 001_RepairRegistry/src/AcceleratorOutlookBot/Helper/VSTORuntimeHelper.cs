@@ -1268,7 +1268,7 @@ namespace AcceleratorOutlookBot.Helper
                 // Also check for dotnet CLI
                 try
                 {
-                    var process = new System.Diagnostics.Process
+                    using (var process = new System.Diagnostics.Process
                     {
                         StartInfo = new System.Diagnostics.ProcessStartInfo
                         {
@@ -1278,17 +1278,18 @@ namespace AcceleratorOutlookBot.Helper
                             RedirectStandardOutput = true,
                             CreateNoWindow = true
                         }
-                    };
-                    
-                    process.Start();
-                    string output = process.StandardOutput.ReadToEnd();
-                    process.WaitForExit();
-                    
-                    if (process.ExitCode == 0 && !string.IsNullOrEmpty(output))
+                    })
                     {
-                        result.AppendLine();
-                        result.AppendLine("--- .NET Runtimes (via dotnet --list-runtimes) ---");
-                        result.AppendLine(output);
+                        process.Start();
+                        string output = process.StandardOutput.ReadToEnd();
+                        process.WaitForExit();
+                    
+                        if (process.ExitCode == 0 && !string.IsNullOrEmpty(output))
+                        {
+                            result.AppendLine();
+                            result.AppendLine("--- .NET Runtimes (via dotnet --list-runtimes) ---");
+                            result.AppendLine(output);
+                        }
                     }
                 }
                 catch (Exception ex)
