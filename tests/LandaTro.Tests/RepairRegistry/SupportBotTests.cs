@@ -208,6 +208,8 @@ namespace LandaTro.Tests.SupportBot
             Assert.Contains("Certificate Subject: CN=LandaTro Test Publisher", Output);
             Assert.Contains("Manifest Valid: True", Output);
             Assert.Equal(manifest, AddinValue("Manifest"));
+            Click("btnRunDiagnostics");
+            Assert.Contains(Text("AddinInstalledYes") + " " + installFolder, Output);
         }
 
         [Fact]

@@ -376,8 +376,9 @@ namespace AcceleratorOutlookBot.Helper
             {
                 // Manifest values can carry a "|vstolocal" suffix after the file path; it must be
                 // stripped before Path.GetDirectoryName, or the suffix is treated as part of the
-                // path. Only this literal, in this case, is removed.
+                // path. Only this literal, in this case, is removed. A file URL gives its local path.
                 DLLPath = DLLPath.Replace("|vstolocal", "");
+                if (DLLPath.StartsWith("file://")) DLLPath = new Uri(DLLPath).LocalPath;
                 return Path.GetDirectoryName(DLLPath);
             }
             return "";
