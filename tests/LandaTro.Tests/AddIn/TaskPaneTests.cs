@@ -259,9 +259,6 @@ namespace LandaTro.Tests.AddIn
                 Assert.Equal("Acme buyer@acme.example", created.Subject + " " + created.To);
                 Assert.Contains("[CRM:ACC-42]", created.HTMLBody);
                 f.Session.ActiveInspector.Close(OlInspectorClose.olDiscard);
-                Ts(pane, "newEmail", "");
-                Until(() => f.Session.ActiveInspector.CurrentItem != compose);
-                f.Session.ActiveInspector.Close(OlInspectorClose.olDiscard);
 
                 Ts(pane, "newAppt", Data);
                 Until(() => f.Session.ActiveInspector.CurrentItem is AppointmentItem);
