@@ -223,8 +223,8 @@ namespace LandaTro.WebView
 
         private static bool IsDirectLaunchScheme(string uriString)
         {
-            return IsExternalScheme(uriString)
-                && Array.IndexOf(DirectLaunchSchemes, new Uri(uriString).Scheme.ToLowerInvariant()) >= 0;
+            return Uri.TryCreate(uriString, UriKind.Absolute, out Uri uri)
+                && Array.IndexOf(DirectLaunchSchemes, uri.Scheme) >= 0;
         }
 
         internal static bool IsExternalScheme(string uriString)
