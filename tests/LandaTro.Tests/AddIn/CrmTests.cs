@@ -151,7 +151,7 @@ namespace LandaTro.Tests.AddIn
             QueuedItem left = f.AddIn.ToFileQueue.Dequeue();
             Assert.Equal(waiting.Subject + " C-7", left.subjectflag + " " + left.entityid);
             Assert.Empty(f.AddIn.ToFileQueue);
-            Assert.Equal("A-100", JObject.Parse(File.ReadAllText(crm.Files("emails").Single(p => File.ReadAllText(p).Contains(mail.Subject))))["entityid"]);
+            Assert.Equal("A-100", (string)crm.Files("emails").Select(p => JObject.Parse(File.ReadAllText(p))).Single(j => j.ToString().Contains(mail.Subject))["entityid"]);
         }
 
         [Fact]
