@@ -12,40 +12,40 @@ namespace RepairRegistry
     {
         /// <summary>
         /// Sets one value under each of the five add-in subkeys found at prefixKeyName plus the
-        /// add-in name; subkeys that do not exist are skipped, not created. keyValue must be true
+        /// add-in name; subkeys that do not exist are skipped, not created. writable must be true
         /// for the writes to succeed.
         /// </summary>
-        public static void OpenKeyAndSetValue(RegistryKey registryKey, string prefixKeyName, bool keyValue, string name, object value, RegistryValueKind kind)
+        public static void OpenKeyAndSetValue(RegistryKey registryKey, string prefixKeyName, bool writable, string name, object value, RegistryValueKind kind)
         {
-            RegistryKey key = registryKey.OpenSubKey(prefixKeyName + AppConstants.ZalnoFenOutlookAddOnOld, keyValue);
+            RegistryKey key = registryKey.OpenSubKey(prefixKeyName + AppConstants.ZalnoFenOutlookAddOnOld, writable);
             if (key != null)
             {
                 key.SetValue(name, value, kind);
                 key.Close();
             }
-            RegistryKey key1 = registryKey.OpenSubKey(prefixKeyName + AppConstants.ZalnoFenOutlookAddOnNew, keyValue);
+            RegistryKey key1 = registryKey.OpenSubKey(prefixKeyName + AppConstants.ZalnoFenOutlookAddOnNew, writable);
             if (key1 != null)
             {
                 key1.SetValue(name, value, kind);
                 key1.Close();
             }
-            RegistryKey key2 = registryKey.OpenSubKey(prefixKeyName + AppConstants.ZalnoFenOutlookAppContainerPlus, keyValue);
+            RegistryKey key2 = registryKey.OpenSubKey(prefixKeyName + AppConstants.ZalnoFenOutlookAppContainerPlus, writable);
             if (key2 != null)
             {
                 key2.SetValue(name, value, kind);
                 key2.Close();
             }
-            RegistryKey key3 = registryKey.OpenSubKey(prefixKeyName + AppConstants.ZalnoFenOutlookAppContainerLite, keyValue);
+            RegistryKey key3 = registryKey.OpenSubKey(prefixKeyName + AppConstants.ZalnoFenOutlookAppContainerLite, writable);
             if (key3 != null)
             {
                 key3.SetValue(name, value, kind);
                 key3.Close();
             }
-            RegistryKey key5 = registryKey.OpenSubKey(prefixKeyName + AppConstants.ZalnoFenOutlookAppContainerSage300, keyValue);
-            if (key5 != null)
+            RegistryKey key4 = registryKey.OpenSubKey(prefixKeyName + AppConstants.ZalnoFenOutlookAppContainerSage300, writable);
+            if (key4 != null)
             {
-                key5.SetValue(name, value, kind);
-                key5.Close();
+                key4.SetValue(name, value, kind);
+                key4.Close();
             }
         }
 
