@@ -336,50 +336,50 @@ namespace AcceleratorOutlookBot.Helper
         public static string AppInstalledFolder(AcceleratorType AccType)
         {
             // try to find out from registry
-            string DLLPath = string.Empty;
+            string manifestPath = string.Empty;
             switch (AccType)
             {
                 case AcceleratorType.Plus:
-                    DLLPath = Convert.ToString(RegistryHelper.GetRegistryValue(DiRegistries.CurrentUser, AppConstants.SoftwareMicrosoftOffice + AppConstants.OutlookAddins + "\\" + AppConstants.ZalnoFenOutlookAppContainerPlus, "Manifest", ""));
+                    manifestPath = Convert.ToString(RegistryHelper.GetRegistryValue(DiRegistries.CurrentUser, AppConstants.SoftwareMicrosoftOffice + AppConstants.OutlookAddins + "\\" + AppConstants.ZalnoFenOutlookAppContainerPlus, "Manifest", ""));
                     // The per-user registration is checked first and wins; the machine-wide one is
                     // read only when the per-user value is missing or empty.
-                    if (string.IsNullOrEmpty(DLLPath))
+                    if (string.IsNullOrEmpty(manifestPath))
                     {
-                        DLLPath = Convert.ToString(RegistryHelper.GetRegistryValue(DiRegistries.LocalMachine, AppConstants.SoftwareMicrosoftOffice + AppConstants.OutlookAddins + "\\" + AppConstants.ZalnoFenOutlookAppContainerPlus, "Manifest", ""));
+                        manifestPath = Convert.ToString(RegistryHelper.GetRegistryValue(DiRegistries.LocalMachine, AppConstants.SoftwareMicrosoftOffice + AppConstants.OutlookAddins + "\\" + AppConstants.ZalnoFenOutlookAppContainerPlus, "Manifest", ""));
                     }
                     break;
                 case AcceleratorType.Lite:
-                    DLLPath = Convert.ToString(RegistryHelper.GetRegistryValue(DiRegistries.CurrentUser, AppConstants.SoftwareMicrosoftOffice + AppConstants.OutlookAddins + "\\" + AppConstants.ZalnoFenOutlookAppContainerLite, "Manifest", ""));
-                    if (string.IsNullOrEmpty(DLLPath))
+                    manifestPath = Convert.ToString(RegistryHelper.GetRegistryValue(DiRegistries.CurrentUser, AppConstants.SoftwareMicrosoftOffice + AppConstants.OutlookAddins + "\\" + AppConstants.ZalnoFenOutlookAppContainerLite, "Manifest", ""));
+                    if (string.IsNullOrEmpty(manifestPath))
                     {
-                        DLLPath = Convert.ToString(RegistryHelper.GetRegistryValue(DiRegistries.LocalMachine, AppConstants.SoftwareMicrosoftOffice + AppConstants.OutlookAddins + "\\" + AppConstants.ZalnoFenOutlookAppContainerLite, "Manifest", ""));
+                        manifestPath = Convert.ToString(RegistryHelper.GetRegistryValue(DiRegistries.LocalMachine, AppConstants.SoftwareMicrosoftOffice + AppConstants.OutlookAddins + "\\" + AppConstants.ZalnoFenOutlookAppContainerLite, "Manifest", ""));
                     }
                     break;
                 case AcceleratorType.Sage300:
-                    DLLPath = Convert.ToString(RegistryHelper.GetRegistryValue(DiRegistries.CurrentUser, AppConstants.SoftwareMicrosoftOffice + AppConstants.OutlookAddins + "\\" + AppConstants.ZalnoFenOutlookAppContainerSage300, "Manifest", ""));
-                    if (string.IsNullOrEmpty(DLLPath))
+                    manifestPath = Convert.ToString(RegistryHelper.GetRegistryValue(DiRegistries.CurrentUser, AppConstants.SoftwareMicrosoftOffice + AppConstants.OutlookAddins + "\\" + AppConstants.ZalnoFenOutlookAppContainerSage300, "Manifest", ""));
+                    if (string.IsNullOrEmpty(manifestPath))
                     {
-                        DLLPath = Convert.ToString(RegistryHelper.GetRegistryValue(DiRegistries.LocalMachine, AppConstants.SoftwareMicrosoftOffice + AppConstants.OutlookAddins + "\\" + AppConstants.ZalnoFenOutlookAppContainerSage300, "Manifest", ""));
+                        manifestPath = Convert.ToString(RegistryHelper.GetRegistryValue(DiRegistries.LocalMachine, AppConstants.SoftwareMicrosoftOffice + AppConstants.OutlookAddins + "\\" + AppConstants.ZalnoFenOutlookAppContainerSage300, "Manifest", ""));
                     }
                     break;
                 default:
-                    DLLPath = Convert.ToString(RegistryHelper.GetRegistryValue(DiRegistries.CurrentUser, AppConstants.SoftwareMicrosoftOffice + AppConstants.OutlookAddins + "\\" + AppConstants.ZalnoFenOutlookAddOnNew, "Manifest", ""));
-                    if (string.IsNullOrEmpty(DLLPath))
+                    manifestPath = Convert.ToString(RegistryHelper.GetRegistryValue(DiRegistries.CurrentUser, AppConstants.SoftwareMicrosoftOffice + AppConstants.OutlookAddins + "\\" + AppConstants.ZalnoFenOutlookAddOnNew, "Manifest", ""));
+                    if (string.IsNullOrEmpty(manifestPath))
                     {
-                        DLLPath = Convert.ToString(RegistryHelper.GetRegistryValue(DiRegistries.LocalMachine, AppConstants.SoftwareMicrosoftOffice + AppConstants.OutlookAddins + "\\" + AppConstants.ZalnoFenOutlookAddOnNew, "Manifest", ""));
+                        manifestPath = Convert.ToString(RegistryHelper.GetRegistryValue(DiRegistries.LocalMachine, AppConstants.SoftwareMicrosoftOffice + AppConstants.OutlookAddins + "\\" + AppConstants.ZalnoFenOutlookAddOnNew, "Manifest", ""));
                     }
                     break;
             }
             // Returns "" when neither the CurrentUser nor the LocalMachine entry has a Manifest
             // value, so callers must check for an empty result rather than null.
-            if (!string.IsNullOrEmpty(DLLPath))
+            if (!string.IsNullOrEmpty(manifestPath))
             {
                 // Manifest values can carry a "|vstolocal" suffix after the file path; it must be
                 // stripped before Path.GetDirectoryName, or the suffix is treated as part of the
                 // path. Only this literal, in this case, is removed. A file URL gives its local path.
-                DLLPath = DLLPath.Replace("|vstolocal", "");
-                if (DLLPath.StartsWith("file://")) DLLPath = new Uri(DLLPath).LocalPath;
-                return Path.GetDirectoryName(DLLPath);
+                manifestPath = manifestPath.Replace("|vstolocal", "");
+                if (manifestPath.StartsWith("file://")) manifestPath = new Uri(manifestPath).LocalPath;
+                return Path.GetDirectoryName(manifestPath);
             }
             return "";
         }
