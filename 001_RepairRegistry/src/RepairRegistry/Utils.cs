@@ -54,7 +54,7 @@ namespace RepairRegistry
             // Goes through Uri so the file URL from CodeBase becomes a local path with escapes
             // removed.
             Uri u = new Uri(Assembly.GetExecutingAssembly().CodeBase);
-            return Path.GetDirectoryName(u.LocalPath.ToString());
+            return Path.GetDirectoryName(u.LocalPath);
         }
 
         /// <summary>
