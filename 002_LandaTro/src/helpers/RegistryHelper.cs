@@ -30,19 +30,19 @@ namespace LandaTro.helpers
             bool result = false;
             try
             {
-                if (!String.IsNullOrEmpty("SOFTWARE\\LandaTro") && !String.IsNullOrEmpty(strElementToWrite))
+                if (!String.IsNullOrEmpty(AppConstants.HKCU_LandaTroConfig) && !String.IsNullOrEmpty(strElementToWrite))
                 {
                     if (diSysRegToLook == DiRegistries.CurrentUser)
                     {
-                        myregKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("SOFTWARE\\LandaTro", true);
+                        myregKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(AppConstants.HKCU_LandaTroConfig, true);
                     }
                     else if (diSysRegToLook == DiRegistries.LocalMachine)
                     {
-                        myregKey = Microsoft.Win32.Registry.LocalMachine.CreateSubKey("SOFTWARE\\LandaTro", true);
+                        myregKey = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(AppConstants.HKCU_LandaTroConfig, true);
                     }
                     else if (diSysRegToLook == DiRegistries.ClassesRoot)
                     {
-                        myregKey = Microsoft.Win32.Registry.ClassesRoot.CreateSubKey("SOFTWARE\\LandaTro", true);
+                        myregKey = Microsoft.Win32.Registry.ClassesRoot.CreateSubKey(AppConstants.HKCU_LandaTroConfig, true);
                     }
 
                     if (myregKey != null)
@@ -129,20 +129,20 @@ namespace LandaTro.helpers
             Microsoft.Win32.RegistryKey myRegKey = null;
             try
             {
-                if (!String.IsNullOrEmpty("SOFTWARE\\LandaTro") &&
+                if (!String.IsNullOrEmpty(AppConstants.HKCU_LandaTroConfig) &&
                     !String.IsNullOrEmpty(strElementToRead))
                 {
                     if (diSysRegToLook == DiRegistries.CurrentUser)
                     {
-                        myRegKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("SOFTWARE\\LandaTro");
+                        myRegKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(AppConstants.HKCU_LandaTroConfig);
                     }
                     else if (diSysRegToLook == DiRegistries.LocalMachine)
                     {
-                        myRegKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\LandaTro");
+                        myRegKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(AppConstants.HKCU_LandaTroConfig);
                     }
                     else if ((diSysRegToLook == DiRegistries.ClassesRoot))
                     {
-                        myRegKey = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey("SOFTWARE\\LandaTro");
+                        myRegKey = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(AppConstants.HKCU_LandaTroConfig);
                     }
 
                     if (myRegKey != null)
