@@ -1072,7 +1072,7 @@ namespace LandaTro.helpers
                 // The snooze time is written with the "o" format in UTC, and RoundtripKind keeps
                 // that kind so the comparison with UtcNow is not shifted by the local offset. A
                 // missing or unparsable value means no snooze.
-                if (DateTime.TryParse(RegistryHelper.GetRegistryValueFromSystem("UpdateNotificationSnoozeUntil", false), null, System.Globalization.DateTimeStyles.RoundtripKind, out snoozeUntil) && snoozeUntil > DateTime.UtcNow)
+                if (DateTime.TryParse(RegistryHelper.GetRegistryValueFromSystem(AppConstants.UpdateNotificationSnoozeUntil, false), null, System.Globalization.DateTimeStyles.RoundtripKind, out snoozeUntil) && snoozeUntil > DateTime.UtcNow)
                 {
                     // A snooze is ignored when the latest release is marked critical.
                     // NewVersionInfo is only filled by the NewVersion getter, so if that has not
@@ -1086,7 +1086,7 @@ namespace LandaTro.helpers
                 string latestVersion = NewVersion.ToString();
                 // The notice shows until the stored last-notified version equals the current
                 // latest one. Reading NewVersion here may trigger the online check.
-                return !string.Equals(RegistryHelper.GetRegistryValueFromSystem("UpdateNotificationLastVersion", false), latestVersion, StringComparison.OrdinalIgnoreCase);
+                return !string.Equals(RegistryHelper.GetRegistryValueFromSystem(AppConstants.UpdateNotificationLastVersion, false), latestVersion, StringComparison.OrdinalIgnoreCase);
             }
         }
 
@@ -1095,7 +1095,7 @@ namespace LandaTro.helpers
             // The value is stored in round-trip UTC form so ShouldShowUpdateNotification parses it
             // back exactly. For example, a one-day snooze set at 10:00 UTC stays in force until
             // 10:00 UTC the next day.
-            RegistryHelper.SetRegistryValueToSystem("UpdateNotificationSnoozeUntil", DateTime.UtcNow.Add(duration).ToString("o"));
+            RegistryHelper.SetRegistryValueToSystem(AppConstants.UpdateNotificationSnoozeUntil, DateTime.UtcNow.Add(duration).ToString("o"));
         }
 
         public static string BaseVersionUrl
