@@ -576,7 +576,7 @@ namespace LandaTro.helpers
 				bool categoryApplied = OutlookCategoryHelper.TryApplyCrmStatusCategory(MailItemToUse, a, false);
 				if (categoryApplied)
 				{
-					UploadManager.logInfo("updateProps - applied category from CRM Status: " + OutlookCategoryHelper.GetCustomPropertyValue(a, "CRM Status"), true);
+					UploadManager.logInfo("updateProps - applied category from CRM Status: " + OutlookCategoryHelper.GetCustomPropertyValue(a, OutlookCategoryHelper.CrmStatusPropertyName), true);
 				}
 
 				if (a.Count > 0 || categoryApplied)
