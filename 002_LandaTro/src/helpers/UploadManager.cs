@@ -462,7 +462,7 @@ namespace LandaTro.helpers
 				{
 					try
 					{
-						return ((Microsoft.Office.Interop.Outlook._NameSpace)oApp.GetNamespace("MAPI")).GetItemFromID(entryId, Type.Missing) as MailItem;
+						return oApp.GetNamespace("MAPI").GetItemFromID(entryId, Type.Missing) as MailItem;
 					}
 					catch (Exception exGet)
 					{
