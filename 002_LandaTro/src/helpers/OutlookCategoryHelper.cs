@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Office.Interop.Outlook;
 using Newtonsoft.Json.Linq;
-using _Categories = Microsoft.Office.Interop.Outlook._Categories;
 
 namespace LandaTro.helpers
 {
@@ -68,7 +67,7 @@ namespace LandaTro.helpers
                 }
             }
 
-            ((_Categories)categories).Add(categoryName.Trim(), color);
+            categories.Add(categoryName.Trim(), color);
         }
 
         public static bool ItemHasCategory(string categories, string categoryName)
