@@ -119,7 +119,7 @@ namespace LandaTro.helpers
 		}
 		public static void fileemail()
 		{
-			bool throwExpection = false;
+			bool queueFileDeleted = false;
 			UploadManager.logInfo("UploadManager fileemail: " + fileemail_url, true);
 			if (String.IsNullOrWhiteSpace(fileemail_url))
 			{
@@ -161,7 +161,7 @@ namespace LandaTro.helpers
 
 			foreach (string fileToProcess in queueFilesToProcess)
 			{
-				throwExpection = false;
+				queueFileDeleted = false;
 				UploadManager.logInfo("UploadManager found file: " + fileToProcess, true);
 				string json = null;
 				string jsonmsg = string.Empty;
@@ -261,7 +261,7 @@ namespace LandaTro.helpers
                         {
                             missingItemCnt++;
                             UploadManager.logInfo("UploadManager UploadValues #3: As mi is null, so moving this to failed folder...", true);
-                            Utils.MoveItemToFailedFolder(fileToProcess, throwExpection);
+                            Utils.MoveItemToFailedFolder(fileToProcess, queueFileDeleted);
                                 wc.Dispose();
                             continue;
                         }
@@ -272,7 +272,7 @@ namespace LandaTro.helpers
                         UploadManager.updateProps(responseString, MailItemToUse);
                         EmbedConversationIdBodyMarker(MailItemToUse, fi);
                         UploadManager.logInfo("UploadManager UploadValues #6:", true);
-                        throwExpection = false;
+                        queueFileDeleted = false;
                         File.Delete(fileToProcess);
                         UploadManager.logInfo("UploadManager UploadValues #7:", true);
 
@@ -284,7 +284,7 @@ namespace LandaTro.helpers
                         }
 
                         Extension.DeleteFile(msgFilePath);
-                        throwExpection = true;
+                        queueFileDeleted = true;
                         successCnt++;
                         UploadManager.logInfo("UploadManager UploadValues #7: file processed successfully (" + successCnt + "/" + totalCnt + ")", true);
                     }
@@ -298,7 +298,7 @@ namespace LandaTro.helpers
 				catch (WebException wex)
 				{
 					failCnt++;
-					Utils.MoveItemToFailedFolder(fileToProcess, throwExpection);
+					Utils.MoveItemToFailedFolder(fileToProcess, queueFileDeleted);
 					string responseBody = "";
 					int? httpStatus = null;
 					try
@@ -321,7 +321,7 @@ namespace LandaTro.helpers
 				catch (Exception ex)
 				{
 					failCnt++;
-					Utils.MoveItemToFailedFolder(fileToProcess, throwExpection);
+					Utils.MoveItemToFailedFolder(fileToProcess, queueFileDeleted);
 					logger.Error("UploadManager fileemail ERROR:" + ex.Message + " StackTrace : " + Utils.ExcludeFilePath(ex.StackTrace) + " Url - " + fileemail_url);
 					logInfo("UploadManager fileemail Exception: " + ex.Message, true);
 					fileemail_url = "";
