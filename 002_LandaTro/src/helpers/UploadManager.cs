@@ -674,7 +674,7 @@ namespace LandaTro.helpers
 					if (_Attachment != null)
 					{
 						AttachmenttoProcess.Add(_Attachment);
-						int magicLooper = 0;
+						int retryCount = 0;
 						do
 						{
 							try
@@ -721,15 +721,15 @@ namespace LandaTro.helpers
 										UploadManager.logInfo("UploadFile (" + saveasfile + ") ERROR #532:" + ex.Message);
 										UploadManager.logInfo("UploadFile link (" + link + ")");
 										UploadManager.logInfo("UploadFile StackTrace:" + Utils.ExcludeFilePath(ex.StackTrace));
-										if (!Utils.IsInternetAvailable && magicLooper < 3)
+										if (!Utils.IsInternetAvailable && retryCount < 3)
 										{
-											magicLooper += 1;
-											UploadManager.logInfo("Seems like there is no active internet connection. (Retry: " + magicLooper + ")");
+											retryCount += 1;
+											UploadManager.logInfo("Seems like there is no active internet connection. (Retry: " + retryCount + ")");
 											Thread.Sleep(2000);
 											UploadManager.logInfo("retrying...");
 											continue;
 										}
-										magicLooper = 0;
+										retryCount = 0;
 										UploadManager.logInfo("fileUpload #533 - starting StartTimer thread...");
 										UploadManager.StartTimer();
 									}
