@@ -161,17 +161,16 @@ namespace LandaTro.helpers {
             var appt = Item as Microsoft.Office.Interop.Outlook.AppointmentItem;
             if (appt.Body != null && appt.Body != "" && appt.Body.IndexOf(ParentObj.CRMFlag) >= 0)
             {
-                Appointment ourAppt = ParentObj.buildOurAppt(Item as Microsoft.Office.Interop.Outlook.AppointmentItem);
+                Appointment ourAppt = ParentObj.buildOurAppt(appt);
                 callogInfo("_CalendarItems_ItemChange:");
                 // Key = Subject + Location + StartUTC text, with null parts left out, e.g.
                 // "Review" + "Room 2" + the start time. It must be built the same way as in
                 // OCalendarEvents_BeforeItemMove or lookups miss.
                 string dstrid = "";
 
-                if ((Item as Microsoft.Office.Interop.Outlook.AppointmentItem).Subject != null) dstrid += (Item as Microsoft.Office.Interop.Outlook.AppointmentItem).Subject;
-                if ((Item as Microsoft.Office.Interop.Outlook.AppointmentItem).Location != null) dstrid += (Item as Microsoft.Office.Interop.Outlook.AppointmentItem).Location;
-                var strDate = (Item as Microsoft.Office.Interop.Outlook.AppointmentItem).StartUTC;
-                dstrid += (Item as Microsoft.Office.Interop.Outlook.AppointmentItem).StartUTC.ToString();
+                if (appt.Subject != null) dstrid += appt.Subject;
+                if (appt.Location != null) dstrid += appt.Location;
+                dstrid += appt.StartUTC.ToString();
                 // A live appointment replaces any pending copy. If its key was recorded as
                 // deleted, it is appended without removing the pending deletion.
                 if (!deletedEntrieIds.Contains(dstrid))
@@ -199,7 +198,7 @@ namespace LandaTro.helpers {
             var appt = Item as Microsoft.Office.Interop.Outlook.AppointmentItem;
             if (appt.Body != null && appt.Body != "" && appt.Body.IndexOf(ParentObj.CRMFlag) >= 0)
             {
-                Appointment ourAppt = ParentObj.buildOurAppt(Item as Microsoft.Office.Interop.Outlook.AppointmentItem);
+                Appointment ourAppt = ParentObj.buildOurAppt(appt);
                 callogInfo("_CalendarItems_ItemAdd #2");
                 ParentObj.AppointmentList.Add(ourAppt);
             }
@@ -219,14 +218,13 @@ namespace LandaTro.helpers {
                 var appt = Item as Microsoft.Office.Interop.Outlook.AppointmentItem;
                 if (appt.Body != null && appt.Body != "" && appt.Body.IndexOf(ParentObj.CRMFlag) >= 0)
                 {
-                    Appointment ourAppt = ParentObj.buildOurAppt(Item as Microsoft.Office.Interop.Outlook.AppointmentItem);
+                    Appointment ourAppt = ParentObj.buildOurAppt(appt);
                     ourAppt.deleted = true;
                     string dstrid = "";
 
-                    if ((Item as Microsoft.Office.Interop.Outlook.AppointmentItem).Subject != null) dstrid += (Item as Microsoft.Office.Interop.Outlook.AppointmentItem).Subject;
-                    if ((Item as Microsoft.Office.Interop.Outlook.AppointmentItem).Location != null) dstrid += (Item as Microsoft.Office.Interop.Outlook.AppointmentItem).Location;
-                    var strDate = (Item as Microsoft.Office.Interop.Outlook.AppointmentItem).StartUTC;
-                    dstrid += (Item as Microsoft.Office.Interop.Outlook.AppointmentItem).StartUTC.ToString();
+                    if (appt.Subject != null) dstrid += appt.Subject;
+                    if (appt.Location != null) dstrid += appt.Location;
+                    dstrid += appt.StartUTC.ToString();
                     // Recording the key stops a later change event for the same subject, location
                     // and start from removing this deletion entry.
                     deletedEntrieIds.Add(dstrid);
