@@ -96,7 +96,6 @@ namespace LandaTro.helpers {
             if ((Item is Microsoft.Office.Interop.Outlook.MailItem) == true)
             {
                 var MItem = (Item as Microsoft.Office.Interop.Outlook.MailItem);
-                string th;
 
                 if (MItem.Subject == null || MItem.Subject == "" )
                 {
@@ -124,9 +123,6 @@ namespace LandaTro.helpers {
                         continue;
                     }
                     filed = true;
-
-                    if (MItem.To != null)
-                        th = MItem.To.ToString();
 
                     logInfo("Sentitems_ItemAdd SendAndFile:" + MItem.Subject);
                     // EntryID is stored first because it also names the saved file.
