@@ -162,14 +162,14 @@ namespace LandaTro.helpers {
                 // Key = Subject + Location + StartUTC text, with null parts left out, e.g.
                 // "Review" + "Room 2" + the start time. It must be built the same way as in
                 // OCalendarEvents_BeforeItemMove or lookups miss.
-                string dstrid = "";
+                string apptKey = "";
 
-                if (appt.Subject != null) dstrid += appt.Subject;
-                if (appt.Location != null) dstrid += appt.Location;
-                dstrid += appt.StartUTC.ToString();
+                if (appt.Subject != null) apptKey += appt.Subject;
+                if (appt.Location != null) apptKey += appt.Location;
+                apptKey += appt.StartUTC.ToString();
                 // A live appointment replaces any pending copy. If its key was recorded as
                 // deleted, it is appended without removing the pending deletion.
-                if (!deletedEntrieIds.Contains(dstrid))
+                if (!deletedEntrieIds.Contains(apptKey))
                 {
                     ParentObj.getFromApptList(ourAppt);
                     ParentObj.removeIfInApptList(ourAppt);
@@ -216,14 +216,14 @@ namespace LandaTro.helpers {
                 {
                     Appointment ourAppt = ParentObj.buildOurAppt(appt);
                     ourAppt.deleted = true;
-                    string dstrid = "";
+                    string apptKey = "";
 
-                    if (appt.Subject != null) dstrid += appt.Subject;
-                    if (appt.Location != null) dstrid += appt.Location;
-                    dstrid += appt.StartUTC.ToString();
+                    if (appt.Subject != null) apptKey += appt.Subject;
+                    if (appt.Location != null) apptKey += appt.Location;
+                    apptKey += appt.StartUTC.ToString();
                     // Recording the key stops a later change event for the same subject, location
                     // and start from removing this deletion entry.
-                    deletedEntrieIds.Add(dstrid);
+                    deletedEntrieIds.Add(apptKey);
                     callogInfo("OCalendarEvents_BeforeItemMove:");
                     // Removing first leaves the deletion as the only pending entry for this
                     // appointment.
