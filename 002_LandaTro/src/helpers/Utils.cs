@@ -408,7 +408,7 @@ namespace LandaTro.helpers
         /// </summary>
         public static string GetImageUrl(string imagePath)
         {
-            string fileName = "";
+            string imageUrl = "";
 
             using (FileStream fs =
                 new FileStream(imagePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
@@ -419,10 +419,10 @@ namespace LandaTro.helpers
                 string base64String =
                     Convert.ToBase64String(imageBytes, 0, imageBytes.Length);
                 string suffix = "png";
-                fileName = "data:image/" + suffix + ";base64," + base64String;
+                imageUrl = "data:image/" + suffix + ";base64," + base64String;
             }
 
-            return fileName;
+            return imageUrl;
         }
 
         /// <summary>
