@@ -170,7 +170,7 @@ namespace LandaTro.helpers
             {
                 // Counts only top-level *.json files, so the msg subfolder and anything under
                 // failed are not counted.
-                return Directory.EnumerateFiles(path, "*.json", SearchOption.TopDirectoryOnly).Select(file => file).Count();
+                return Directory.EnumerateFiles(path, "*.json", SearchOption.TopDirectoryOnly).Count();
             }
 
             return 0;
