@@ -162,7 +162,7 @@ namespace LandaTro.helpers
                     number = number.Trim();
 
                     // ✅ Must have at least 5 (some do have only 5-6 digits) digits
-                    if (!string.IsNullOrEmpty(number) && number.Length >= 5)
+                    if (!string.IsNullOrEmpty(number) && number.Length >= AppConstants.MinPhoneNumberLength)
                     {
                         var phone = new ParsedPhoneNumber
                         {
