@@ -77,7 +77,7 @@ namespace LandaTro.WinUI
             this.btnSetURL.TabIndex = 0;
             this.btnSetURL.Text = "btnseturl";
             this.btnSetURL.UseVisualStyleBackColor = true;
-            this.btnSetURL.Click += new System.EventHandler(this.btnok_Click);
+            this.btnSetURL.Click += new System.EventHandler(this.btnSetURL_Click);
             // 
             // btnCancel
             // 

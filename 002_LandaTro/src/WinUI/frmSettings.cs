@@ -166,7 +166,7 @@ namespace LandaTro.WinUI
                 helpers.AppSettings.UserAgent = userAgentValue;
             }
         }
-        private void btnok_Click(object sender, EventArgs e)
+        private void btnSetURL_Click(object sender, EventArgs e)
         {
             try
             {
