@@ -579,18 +579,18 @@ namespace LandaTro.WinUI
             Microsoft.Office.Interop.Outlook.Inspector inspector = Globals.ThisAddIn.Application.ActiveInspector();
             if (inspector != null)
             {
-                if (((Microsoft.Office.Interop.Outlook.Inspector)inspector).CurrentItem is Microsoft.Office.Interop.Outlook.AppointmentItem)
+                if (inspector.CurrentItem is Microsoft.Office.Interop.Outlook.AppointmentItem)
                 {
                     consolelog("VSTO: addEmailTo appt");
-                    var mymail = ((Microsoft.Office.Interop.Outlook.AppointmentItem)((Microsoft.Office.Interop.Outlook.Inspector)inspector).CurrentItem);
+                    var mymail = ((Microsoft.Office.Interop.Outlook.AppointmentItem)inspector.CurrentItem);
                     Microsoft.Office.Interop.Outlook.Recipient Recipient = mymail.Recipients.Add(emailaddress.ToString());
                     Recipient.Type = (int)Microsoft.Office.Interop.Outlook.OlMeetingRecipientType.olRequired;
                     Recipient.Resolve();
                 }
-                else if (((Microsoft.Office.Interop.Outlook.Inspector)inspector).CurrentItem is Microsoft.Office.Interop.Outlook.MailItem)
+                else if (inspector.CurrentItem is Microsoft.Office.Interop.Outlook.MailItem)
                 {
                     consolelog("VSTO: addEmailTo mail");
-                    var mymail = ((Microsoft.Office.Interop.Outlook.MailItem)((Microsoft.Office.Interop.Outlook.Inspector)inspector).CurrentItem);
+                    var mymail = ((Microsoft.Office.Interop.Outlook.MailItem)inspector.CurrentItem);
                     Microsoft.Office.Interop.Outlook.Recipient Recipient = mymail.Recipients.Add(emailaddress.ToString());
                     Recipient.Type = (int)Microsoft.Office.Interop.Outlook.OlMeetingRecipientType.olRequired;
                     Recipient.Resolve();
@@ -816,7 +816,7 @@ namespace LandaTro.WinUI
         public bool replyAndTagEmail(string _data)
         {
             MailItem mailItem = ParentObj.getCurrentMailItem();
-            Microsoft.Office.Interop.Outlook.MailItem oMsg = (Microsoft.Office.Interop.Outlook.MailItem)((Microsoft.Office.Interop.Outlook._MailItem)mailItem).ReplyAll();
+            Microsoft.Office.Interop.Outlook.MailItem oMsg = ((Microsoft.Office.Interop.Outlook._MailItem)mailItem).ReplyAll();
 
             if (_data != "")
             {                
@@ -824,7 +824,7 @@ namespace LandaTro.WinUI
                 string _IDstring = contextData["entity"]["screenMetadata"]["entitytag"].ToString();
                 SetTag(oMsg, AppSettings.TagAreaIsSubject, _IDstring);
             }
-            BeginInvoke(new Action(() => ((Microsoft.Office.Interop.Outlook._MailItem)oMsg).Display((object)false)));
+            BeginInvoke(new Action(() => ((Microsoft.Office.Interop.Outlook._MailItem)oMsg).Display(false)));
                 
             return true;
         }
