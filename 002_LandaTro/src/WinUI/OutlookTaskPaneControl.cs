@@ -451,15 +451,15 @@ namespace LandaTro.WinUI
 
         public void OpenExternalURL(string url)
         {
-            string url2 = LandaTro.helpers.Extension.RemoveFilePrefix(url);
+            string targetUrl = LandaTro.helpers.Extension.RemoveFilePrefix(url);
             try
             {
                 Uri externalUri;
-                if (string.IsNullOrEmpty(url2)
-                    || !Uri.TryCreate(url2, UriKind.Absolute, out externalUri)
+                if (string.IsNullOrEmpty(targetUrl)
+                    || !Uri.TryCreate(targetUrl, UriKind.Absolute, out externalUri)
                     || (externalUri.Scheme != Uri.UriSchemeHttp && externalUri.Scheme != Uri.UriSchemeHttps))
                 {
-                    logError("ERROR:OpenExternalURL: unsupported URL: " + url2);
+                    logError("ERROR:OpenExternalURL: unsupported URL: " + targetUrl);
                     return;
                 }
                 Process.Start(externalUri.AbsoluteUri);
@@ -582,8 +582,8 @@ namespace LandaTro.WinUI
                 if (inspector.CurrentItem is Microsoft.Office.Interop.Outlook.AppointmentItem)
                 {
                     consolelog("VSTO: addEmailTo appt");
-                    var mymail = ((Microsoft.Office.Interop.Outlook.AppointmentItem)inspector.CurrentItem);
-                    Microsoft.Office.Interop.Outlook.Recipient Recipient = mymail.Recipients.Add(emailaddress.ToString());
+                    var appt = ((Microsoft.Office.Interop.Outlook.AppointmentItem)inspector.CurrentItem);
+                    Microsoft.Office.Interop.Outlook.Recipient Recipient = appt.Recipients.Add(emailaddress.ToString());
                     Recipient.Type = (int)Microsoft.Office.Interop.Outlook.OlMeetingRecipientType.olRequired;
                     Recipient.Resolve();
                 }
@@ -802,9 +802,9 @@ namespace LandaTro.WinUI
             {
                 CurrentAppointmentItem.Subject = Regex.Replace(CurrentAppointmentItem.Subject, tagPattern, AppConstants.Empty);
             }
-            bool bIsTagged1 = Regex.IsMatch(CurrentAppointmentItem.Body, tagPattern);
-            consolelog("removeTag BODY bIsTagged:" + bIsTagged1);
-            if (bIsTagged1)
+            bool bIsTaggedB = Regex.IsMatch(CurrentAppointmentItem.Body, tagPattern);
+            consolelog("removeTag BODY bIsTagged:" + bIsTaggedB);
+            if (bIsTaggedB)
             {
                 CurrentAppointmentItem.Body = Regex.Replace(CurrentAppointmentItem.Body, tagPattern, AppConstants.Empty);
             }
