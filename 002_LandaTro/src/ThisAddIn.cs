@@ -661,8 +661,7 @@ namespace LandaTro
 
         public void getDocuments(IRibbonControl control, bool useEntity = false)
         {
-            ActiveContext context = Utils.ActiveContext;
-            OpenCRMPage(control, "documents", "documents/outlook", useEntity ? JsonConvert.SerializeObject(context) : "{}");
+            OpenCRMPage(control, "documents", "documents/outlook", useEntity ? JsonConvert.SerializeObject(Utils.ActiveContext) : "{}");
         }
 
         public void getEmailTemplates(IRibbonControl control)

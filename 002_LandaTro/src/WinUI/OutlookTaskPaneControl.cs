@@ -537,7 +537,7 @@ namespace LandaTro.WinUI
            
             if (_data != "")
             {
-                var tsk = Task.Run(delegate
+                Task.Run(delegate
                 {
                     return Invoke(new Action(() =>
                     {
