@@ -18,9 +18,9 @@ namespace LandaTro.Ribbon
     {
         #region Constructors
 
-        public MainRibbonHandler(ThisAddIn obj)
+        public MainRibbonHandler(ThisAddIn thisAddIn)
         {
-            ParentObj = obj;
+            ParentObj = thisAddIn;
         }
 
         #endregion
@@ -173,10 +173,10 @@ namespace LandaTro.Ribbon
                 object Item = null;
                 // Only a MailItem open in an inspector is handled; for an appointment or a closed
                 // inspector this does nothing and shows no message.
-                Inspector outlookObj = Globals.ThisAddIn.Application.ActiveInspector();
-                if (outlookObj != null && outlookObj.CurrentItem is MailItem)
+                Inspector inspector = Globals.ThisAddIn.Application.ActiveInspector();
+                if (inspector != null && inspector.CurrentItem is MailItem)
                 {
-                    Item = outlookObj.CurrentItem;
+                    Item = inspector.CurrentItem;
                 }
 
                 if (Item != null)

@@ -336,12 +336,12 @@ namespace LandaTro.WinUI
 
         }
 
-        public OutlookTaskPaneControl(ThisAddIn obj, LandaTro.helpers.Mode pMode)
+        public OutlookTaskPaneControl(ThisAddIn thisAddIn, LandaTro.helpers.Mode pMode)
         {
             try
             {
                 InitializeComponent();
-                ParentObj = obj;
+                ParentObj = thisAddIn;
                 Mode = pMode;
                 webView.TabIndex = 0;
                 webView.Visible = false;
