@@ -649,20 +649,20 @@ namespace LandaTro.helpers
             {
                 if (_cachedWebView2Version == null)
                 {
-                    string appInstalledFolder = Convert.ToString(RegistryHelper.GetRegistryValue(
+                    string version = Convert.ToString(RegistryHelper.GetRegistryValue(
                                                 DiRegistries.CurrentUser,
                                                 AppConstants.WebView2Runtime,
                                                 "pv", ""));
-                    if (string.IsNullOrEmpty(appInstalledFolder))
+                    if (string.IsNullOrEmpty(version))
                     {
-                        appInstalledFolder = Convert.ToString(RegistryHelper.GetRegistryValue(
+                        version = Convert.ToString(RegistryHelper.GetRegistryValue(
                                                 DiRegistries.LocalMachine,
                                                 AppConstants.WebView2RuntimeWow6432Node,
                                                 "pv", ""));
                     }
                     // The result is cached even when empty, so a runtime installed while the
                     // add-in is running is not seen until restart.
-                    _cachedWebView2Version = appInstalledFolder;
+                    _cachedWebView2Version = version;
                 }
                 return _cachedWebView2Version;
             }
@@ -678,12 +678,12 @@ namespace LandaTro.helpers
             {
                 if (_cachedEdgeVersion == null)
                 {
-                    string appInstalledFolder = Convert.ToString(RegistryHelper.GetRegistryValue(DiRegistries.CurrentUser, AppConstants.EdgeVersion, "version", ""));
-                    if (string.IsNullOrEmpty(appInstalledFolder))
+                    string version = Convert.ToString(RegistryHelper.GetRegistryValue(DiRegistries.CurrentUser, AppConstants.EdgeVersion, "version", ""));
+                    if (string.IsNullOrEmpty(version))
                     {
-                        appInstalledFolder = Utils.GetEdgeVersionByFile();
+                        version = Utils.GetEdgeVersionByFile();
                     }
-                    _cachedEdgeVersion = appInstalledFolder;
+                    _cachedEdgeVersion = version;
                 }
                 return _cachedEdgeVersion;
             }
