@@ -262,7 +262,6 @@ namespace LandaTro.helpers
                             missingItemCnt++;
                             UploadManager.logInfo("UploadManager UploadValues #3: As mi is null, so moving this to failed folder...", true);
                             Utils.MoveItemToFailedFolder(fileToProcess, queueFileDeleted);
-                                wc.Dispose();
                             continue;
                         }
                         UploadManager.logInfo("UploadManager UploadValues #4:", true);
@@ -293,7 +292,6 @@ namespace LandaTro.helpers
                         failCnt++;
                         UploadManager.logInfo("fileemail - response_data is null (server returned nothing)", true);
                     }
-                    wc.Dispose();
                 }
 				catch (WebException wex)
 				{
